@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GarviRio {
+	/// <summary>
+	/// Holds no members.
+	/// </summary>
+	public class TileSystem {
+	}
+}
