@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using GarviRio;
-using GarviRio.Environment;
 using GarviRio.UI;
 
 

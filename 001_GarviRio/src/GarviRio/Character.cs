@@ -1132,7 +1132,7 @@ namespace GarviRio {
             // On a miss _groundHeight keeps its last value, so _isOnGround below reflects the
             // previous hit rather than falling to false; BeginJump relies on writing 0 into it
             // directly.
-            if (Physics.Raycast(ray, out hitInfo, 8.0f, (int)groundCastLayers)) {
+            if (UnityEngine.Physics.Raycast(ray, out hitInfo, 8.0f, (int)groundCastLayers)) {
                 // The ray starts one height above the feet, so subtracting height gives the
                 // feet-to-ground gap: e.g. height 1, hit distance 1.15 gives 0.15 (grounded),
                 // distance 0.9 gives -0.1 (feet sunk in, lifted by UpdateMovement).
@@ -1165,7 +1165,7 @@ namespace GarviRio {
             _pushableObject = null;
 
             RaycastHit hitInfo;
-            if (Physics.Raycast(ray, out hitInfo, 2.0f, (int)forwardCastLayers)) {
+            if (UnityEngine.Physics.Raycast(ray, out hitInfo, 2.0f, (int)forwardCastLayers)) {
                 // Subtracts a fixed 0.5 as if the character were half a unit thick, independent of
                 // the width field; with the default width of 1 this matches the half-width.
                 float distance = hitInfo.distance - 0.5f; // 0.5f is the Ray's radius
@@ -1212,7 +1212,7 @@ namespace GarviRio {
             RaycastHit hitInfo;
             // No layer mask, so any collider in front of the head blocks the grab, including the
             // pushables and climbables the forward ray also sees.
-            if (Physics.Raycast(ray, out hitInfo, 1.3f)) {
+            if (UnityEngine.Physics.Raycast(ray, out hitInfo, 1.3f)) {
                 float distance = hitInfo.distance - 0.5f; // 0.5f is the Ray's radius
                 if (distance < 0.01f) {
                     // something is right in front of the head, so this is not the edge of a ledge
@@ -1238,7 +1238,7 @@ namespace GarviRio {
             if (IsHoldingUp()) {
                 // Uses the raw layer index; if no "Climbable" layer exists NameToLayer gives -1
                 // and the shift produces a mask that does not match any real layer as intended.
-                Collider[] hits = Physics.OverlapSphere(transform.position, 0.1f, 1 << climbableLayer);
+                Collider[] hits = UnityEngine.Physics.OverlapSphere(transform.position, 0.1f, 1 << climbableLayer);
                 if (hits != null && hits.Length > 0) {
                     // Takes the first overlap only; the object must carry a Climbable, and the
                     // ClimbIdle/Up/Down updates dereference _climbableObject without a null check.
@@ -1264,7 +1264,7 @@ namespace GarviRio {
             RaycastHit hitInfo;
             // No layer mask, so any collider overhead counts as a ceiling, and the ray starts at
             // the feet so a hit within the body also registers.
-            if (Physics.Raycast(ray, out hitInfo, height + 2.0f)) {
+            if (UnityEngine.Physics.Raycast(ray, out hitInfo, height + 2.0f)) {
                 float distance = hitInfo.distance - height;
                 if (distance < 0.01f) {
                     // distance is negative when the head overlaps the ceiling, so this moves the

@@ -74,7 +74,7 @@ namespace GarviRio
 
             Ray checkRay = new Ray(pos, pushDirection * length);
 			RaycastHit hit;
-			if(Physics.Raycast(checkRay, out hit, 1.0f) == true)
+			if(UnityEngine.Physics.Raycast(checkRay, out hit, 1.0f) == true)
 			{
 				float distance = hit.distance - (0.5f);
 				
@@ -136,7 +136,7 @@ namespace GarviRio
             
             //Find the surface under the pushable
             RaycastHit hit;
-            if(Physics.Raycast(groundRay, out hit, 3.0f, groundCastLayers.value))
+            if(UnityEngine.Physics.Raycast(groundRay, out hit, 3.0f, groundCastLayers.value))
             {
                 // This is the distance from the base down to the hit. With a height of 1, a hit at
                 // 1.05 gives 0.05, which counts as on the ground.

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace GarviRio.Serializer
+namespace GarviRio
 {
   /// <summary>
   /// Plain fields and a parameterless constructor let serializers rebuild it; converts to and from
