@@ -208,15 +208,14 @@ public class MainMenuController : UIController
 	}
 	
 	/// <summary>
-	/// These keys end in "_Unlocked", but the level menu checks "_Purchased", so the level menu
-	/// does not read these flags.
+	/// Marks the levels purchased under the "_Purchased" keys the level menus check.
 	/// </summary>
 	public static void DebugUnlockAllLevels()
 	{
 		Debug.Log("Unlocking all levels");
-		GameDatabase.Instance.SetValue("Level01_Unlocked", "true");
-		GameDatabase.Instance.SetValue("Level02_Unlocked", "true");
-		GameDatabase.Instance.SetValue("Level03_Unlocked", "true");
-		GameDatabase.Instance.SetValue("Level04_Unlocked", "true");
+		GameDatabase.Instance.SetValue("Level01_Purchased", "true");
+		GameDatabase.Instance.SetValue("Level02_Purchased", "true");
+		GameDatabase.Instance.SetValue("Level03_Purchased", "true");
+		GameDatabase.Instance.SetValue("Level04_Purchased", "true");
 	}
 }

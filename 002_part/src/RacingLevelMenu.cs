@@ -130,7 +130,7 @@ public class RacingLevelMenu : UIController
 			Debug.Log("Saving Level Header " + resourceFileName);
 
 			string out_data = Serializer.Serialize<List<LevelDefinition<string>>>(levelHeaders);
-
+			FileIO.WriteAllText(resourceFileName, out_data);
 
 			return true;
 		}

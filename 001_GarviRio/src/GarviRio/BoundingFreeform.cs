@@ -43,7 +43,7 @@ namespace GarviRio
             // faces +z.
             testTheta = ( Mathf.PI * 2.5f ) - Mathf.Atan2( pToD.z, pToD.x );
             if( testTheta < 0.0f ) testTheta += Mathf.PI * 2.0f;
-            if( testTheta > Mathf.PI * 2.0f ) testTheta -= Mathf.PI * 2.0f;
+            if( testTheta >= Mathf.PI * 2.0f ) testTheta -= Mathf.PI * 2.0f;
 
             int interpIndex0 = segmentRadii.Length;
             // With 32 segments, θ = 0.3 falls in segment 3 (0.3 / 0.196), blending toward segment
@@ -61,9 +61,7 @@ namespace GarviRio
 
             float angStep = ( ( Mathf.PI * 2.0f ) / interpIndex0 );
             float ang0 = angStep * interpIndex;
-            float ang1 = angStep * interpIndex1;
-            // Negative for the last segment (ang1 is 0), so its blend factor comes out negative
-            // instead of between 0 and 1.
+            float ang1 = ang0 + angStep;
             float angDelta = ang1 - ang0;
             float interpR = Mathf.Lerp( r0, r1, ( testTheta - ang0 ) / angDelta );
 

@@ -27,7 +27,7 @@ public class SegmentMeter : MonoBehaviour {
 	protected float flashPhaseTimer;
 	protected float flashRate;
 	
-	List<WorldSprite> sprites;
+	List<WorldSprite> sprites = new List<WorldSprite>();
 	
 	protected StateMachine _stateMachine;
 	

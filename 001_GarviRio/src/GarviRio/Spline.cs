@@ -72,10 +72,10 @@ public class Spline {
 	}
 	
 	public Vector2 GetPosition(float t) {
-		// Clamping to Count-2 keeps index+1 valid, so at least two nodes are needed. t=Count-2
+		// Capping the index at Count-2 keeps index+1 valid, so at least two nodes are needed. t=Count-1
 		// lands exactly on the last node.
-		t = Mathf.Clamp(t, 0, nodes.Count-2);
-		int index = Mathf.FloorToInt(t);
+		t = Mathf.Clamp(t, 0, nodes.Count-1);
+		int index = Mathf.Min(Mathf.FloorToInt(t), nodes.Count-2);
 		t = t-index;
 		
 		Node node0 = nodes[index];

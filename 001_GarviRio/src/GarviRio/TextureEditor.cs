@@ -183,7 +183,7 @@ namespace GarviRio {
                 DrawPixelToTexture(xpxl2, ypxl2 + 1, FPart(yend) * xGap, color, texture);
 
                 //The main loop
-                for (int x = xpxl1 + 1; x < xpxl2 - 1; x++)
+                for (int x = xpxl1 + 1; x < xpxl2; x++)
                 {
                     DrawPixelToTexture(x, IPart(intery), RFPart(intery), color, texture);
                     DrawPixelToTexture(x, IPart(intery) + 1, FPart(intery), color, texture);
@@ -227,7 +227,7 @@ namespace GarviRio {
                 DrawPixelToTexture(xpxl2, ypxl2, RFPart(xend) * yGap, color, texture);
                 DrawPixelToTexture(xpxl2, ypxl2 + 1, FPart(xend) * yGap, color, texture);
 
-                for (int points = ypxl1 + 1; points < ypxl2 - 1; points++)
+                for (int points = ypxl1 + 1; points < ypxl2; points++)
                 {
                     DrawPixelToTexture(IPart(interx), points, RFPart(interx), color, texture);
                     DrawPixelToTexture(IPart(interx) + 1, points, FPart(interx), color, texture);

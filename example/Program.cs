@@ -1,0 +1,102 @@
+// The start: does the engine's part (scenes in build order, frames, input) and no more. Written by the menus work.
+// Standard input takes one command a line, standing for a player:
+//   tap <ElementName>        touch the shown UI element of that name, spaces allowed (down one frame, up the next)
+// After each command it names the scene when it changes and the screens shown ("[shown: ...]").
+//   key <KeyCode> down|up    hold or release a key
+//   step <n>                 run n frames of 1/30 s
+//   quit                     end the run (so does the end of input, or Application.Quit)
+// The log (Debug.Log and friends) is written to standard output as it happens.
+using System;
+using System.Linq;
+using UnityEngine;
+using GarviRio.UI;
+
+public static class Program
+{
+	const float FrameTime = 1.0f / 30.0f;
+
+	public static void Main(string[] args)
+	{
+		Scenes.Register();
+		Host.LoadScene(0);
+
+		string line;
+		string shown = "";
+		while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
+		{
+			string[] words = line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].StartsWith("#"))
+			{
+				continue;
+			}
+			string scene = Application.loadedLevelName;
+			try
+			{
+				switch (words[0])
+				{
+				case "tap":
+					Tap(line.Trim().Substring(4).Trim());
+					break;
+				case "key":
+					Host.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true), words[2] == "down");
+					break;
+				case "step":
+					Host.Step(int.Parse(words[1]), FrameTime);
+					break;
+				case "quit":
+					return;
+				default:
+					Console.WriteLine("Commands: tap <ElementName>, key <KeyCode> down|up, step <n>, quit");
+					break;
+				}
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("Bad command \"" + line + "\": " + e.Message);
+			}
+			if (Application.loadedLevelName != scene)
+			{
+				Console.WriteLine("[scene " + Application.loadedLevel + " \"" + Application.loadedLevelName + "\"]");
+			}
+			string screens = ShownScreens();
+			if (screens != shown)
+			{
+				shown = screens;
+				Console.WriteLine("[shown: " + screens + "]");
+			}
+		}
+	}
+
+	/// <summary>
+	/// The screens and dialogs (elements right under the UISystem) now shown.
+	/// </summary>
+	public static string ShownScreens()
+	{
+		if (UISystem.Instance == null)
+		{
+			return "";
+		}
+		return string.Join(", ", UISystem.Instance.GetComponentsInChildren<UIElement>()
+			.Where(e => e.transform.parent == UISystem.Instance.transform && !e.IsHidden).Select(e => e.name).ToArray());
+	}
+
+	/// <summary>
+	/// Touches the middle of the named element on screen: down for one frame, up the next.
+	/// </summary>
+	public static void Tap(string elementName)
+	{
+		UIElement element = UnityEngine.Object.FindObjectsOfType(typeof(UIElement)).Cast<UIElement>()
+			.Where(e => e.name == elementName && !e.IsHidden).FirstOrDefault();
+		if (element == null)
+		{
+			Console.WriteLine("No shown UI element \"" + elementName + "\"");
+			return;
+		}
+		Vector3 screen = Camera.main.WorldToScreenPoint(element.transform.position);
+		Vector2 position = new Vector2(screen.x, screen.y);
+		Host.SetTouches(new Touch { position = position, phase = TouchPhase.Began, tapCount = 1 });
+		Host.Step(FrameTime);
+		Host.SetTouches(new Touch { position = position, phase = TouchPhase.Ended, tapCount = 1 });
+		Host.Step(FrameTime);
+	}
+}
