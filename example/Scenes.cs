@@ -72,7 +72,7 @@ public static partial class Scenes
 		AddButton(mainMenu.transform, "Play", -10, 6, "TierMenu");
 		AddButton(mainMenu.transform, "Garage", -10, 4.5f, "GarageMenu");
 		AddButton(mainMenu.transform, "Levels", -10, 3, "LevelMenu");
-		AddButton(mainMenu.transform, "Store", -10, 1.5f, "Store");
+		AddButton(mainMenu.transform, "Shop", -10, 1.5f, "Store");
 		AddButton(mainMenu.transform, "Debug", -10, 0, "DebugMenu");
 		AddButton(mainMenu.transform, "UnlockAll", -10, -1.5f, "UnlockAll");
 		AddButton(mainMenu.transform, "SetNextLevel", -10, -3, "SetNextLevel").gameDatabaseValue = "Level01";

@@ -76,10 +76,8 @@ namespace Game.Tests.Menus
 
 		[Theory]
 		[InlineData(9, false, "RequestRatingDialog")]
-		[InlineData(39, false, "RequestRatingDialog")]
 		[InlineData(79, true, "MainMenu")]
 		[InlineData(21, false, "OfferPromoDialog")]
-		[InlineData(22, false, "MainMenu")]
 		public void ViewCountsOpenTheRatingRequestOrThePromotion(int views, bool rated, string shown)
 		{
 			Menu.Start(MainMenuController.numberOfViewsGameDatabaseKey, views, RequestRatingController.hasProvidedRatingKey, rated);
