@@ -4,6 +4,8 @@
 // After each command it names the scene when it changes and the screens shown ("[shown: ...]").
 //   key <KeyCode> down|up    hold or release a key
 //   step <n>                 run n frames of 1/30 s
+//   load <scene>             open a scene by name or build index, as the editor does (e.g. the race level after
+//                            the main menu's SetNextLevel names a level with no file yet: its editor makes it)
 //   quit                     end the run (so does the end of input, or Application.Quit)
 // The log (Debug.Log and friends) is written to standard output as it happens.
 using System;
@@ -43,10 +45,21 @@ public static class Program
 				case "step":
 					Host.Step(int.Parse(words[1]), FrameTime);
 					break;
+				case "load":
+					int index;
+					if (int.TryParse(words[1], out index))
+					{
+						Host.LoadScene(index);
+					}
+					else
+					{
+						Host.LoadScene(words[1]);
+					}
+					break;
 				case "quit":
 					return;
 				default:
-					Console.WriteLine("Commands: tap <ElementName>, key <KeyCode> down|up, step <n>, quit");
+					Console.WriteLine("Commands: tap <ElementName>, key <KeyCode> down|up, step <n>, load <scene>, quit");
 					break;
 				}
 			}

@@ -75,7 +75,7 @@ public static partial class Scenes
 		AddButton(mainMenu.transform, "Shop", -10, 1.5f, "Store");
 		AddButton(mainMenu.transform, "Debug", -10, 0, "DebugMenu");
 		AddButton(mainMenu.transform, "UnlockAll", -10, -1.5f, "UnlockAll");
-		AddButton(mainMenu.transform, "SetNextLevel", -10, -3, "SetNextLevel").gameDatabaseValue = "Level01";
+		AddButton(mainMenu.transform, "SetNextLevel", -10, -3, "SetNextLevel").gameDatabaseValue = "NewLevel";
 		AddButton(mainMenu.transform, "Quit", -10, -6, "ApplicationQuit");
 		mainMenu.musicToggle = AddToggle(mainMenu.transform, "Music", 10, 6, "MusicEnabled");
 		mainMenu.soundToggle = AddToggle(mainMenu.transform, "Sound", 10, 4.5f, "SoundEnabled");

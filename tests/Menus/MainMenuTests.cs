@@ -45,7 +45,7 @@ namespace Game.Tests.Menus
 			Assert.False(Menu.Saved<bool>("SoundEnabled"));
 
 			Menu.Tap("SetNextLevel");
-			Assert.Equal("Level01", GameDatabase.Instance.GetValue<string>("NextLevelName"));
+			Assert.Equal("NewLevel", GameDatabase.Instance.GetValue<string>("NextLevelName"));
 			Menu.Tap("UnlockAll");
 			Assert.True(GameDatabase.Instance.GetValue<bool>("Level04_Purchased"));
 
