@@ -3,34 +3,10 @@ using GarviRio;
 using GarviRio.UI;
 
 /// <summary>
-/// Modal dialog asking the player to confirm a purchase. Its OK and Cancel buttons reach the
+/// Modal dialog asking the player to confirm a purchase: the insufficient-funds dialog's Message,
+/// Price and modal show and hide, with no buy-coins button. Its OK and Cancel buttons reach the
 /// ModalListner, the screen that raised it.
 /// </summary>
-public class ConfirmPurchaseController : UIController
+public class ConfirmPurchaseController : InsufficientFundsController
 {
-    public UIElement message;
-    public UIElement price;
-
-    public string Message
-    {
-        set { message.TextValue = value; }
-    }
-
-    public int Price
-    {
-        set { price.TextValue = value.ToString(); }
-    }
-
-    protected override void OnShow()
-    {
-        // While it is shown, this dialog is the modal one.
-        UISystem.Instance.ModalDialog = this;
-        base.OnShow();
-    }
-
-    protected override void OnHide()
-    {
-        UISystem.Instance.ModalDialog = null;
-        base.OnHide();
-    }
 }
