@@ -6,13 +6,10 @@ using GarviRio.Sprite;
 /// </summary>
 public class Vehicle : MonoBehaviour
 {
-	public VehicleParts.VehicleDefintion definition;
-
 	private GameObject engineFire;
 
 	public void Build(VehicleParts.VehicleDefintion definition)
 	{
-		this.definition = definition;
 		AddSprite("Body", definition.setupInfo.icon, Vector3.zero);
 		AddSprite("WheelFront", definition.wheelFront.icon, new Vector3(1.0f, -0.5f, -0.1f));
 		AddSprite("WheelRear", definition.wheelFront.icon, new Vector3(-1.0f, -0.5f, -0.1f));

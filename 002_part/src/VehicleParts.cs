@@ -69,7 +69,7 @@ public class VehicleParts
 		public Wheel wheelFront;
 	}
 
-	public const string resourceName = "VehicleParts";
+	private const string resourceName = "VehicleParts";
 
 	public List<VehicleSetup> vehicles;
 	public List<Wheel> wheels;

@@ -6,11 +6,6 @@ namespace Game.Tests.Core
 {
 	public class InputTests
 	{
-		static UnityEngine.Touch T(int id, float x, float y, TouchPhase phase)
-		{
-			return new UnityEngine.Touch { fingerId = id, position = new Vector2(x, y), phase = phase };
-		}
-
 		[Fact]
 		public void InEditorTheMouseSimulatesOneTouchAndTheWheelPinches()
 		{
@@ -52,10 +47,10 @@ namespace Game.Tests.Core
 			TestHost.Reset();
 			InputManager.Initialise();
 			Host.Step(0.02f);
-			Host.SetTouches(T(0, 100, 100, TouchPhase.Moved), T(1, 200, 100, TouchPhase.Moved));
+			Host.SetTouches(TestHost.Touch(0, 100, 100, TouchPhase.Moved), TestHost.Touch(1, 200, 100, TouchPhase.Moved));
 			Host.Step(0.02f);
 			Assert.Equal(0f, InputManager.GetPinchDelta());
-			Host.SetTouches(T(0, 100, 100, TouchPhase.Stationary), T(1, 230, 100, TouchPhase.Moved));
+			Host.SetTouches(TestHost.Touch(0, 100, 100, TouchPhase.Stationary), TestHost.Touch(1, 230, 100, TouchPhase.Moved));
 			Host.Step(0.02f);
 			Assert.Equal(30f, InputManager.GetPinchDelta(), 3);
 			Assert.Equal(2, InputManager.GetAllTouches().Length);
@@ -65,7 +60,7 @@ namespace Game.Tests.Core
 			Host.Step(0.02f);
 			Assert.Equal(0f, InputManager.GetPinchDelta());
 			Assert.Equal(0, InputManager.touchCount);
-			Host.SetTouches(T(0, 230, 100, TouchPhase.Ended));
+			Host.SetTouches(TestHost.Touch(0, 230, 100, TouchPhase.Ended));
 			Host.Step(0.02f);
 			Assert.False(InputManager.IsHeldWithin(rect));
 			Assert.Equal(TouchPhase.Ended, InputManager.GetTouch(0).phase);

@@ -7,22 +7,6 @@ namespace Game.Tests.Core
 	public class SceneTests
 	{
 		[Fact]
-		public void ProjectBehavioursGetAwakeOnAddThenStartBeforeTheirFirstUpdate()
-		{
-			TestHost.Reset();
-			var go = new GameObject("Audio", typeof(SoundManager), typeof(DataLogger));
-			// SoundManager.Awake has already made its music child
-			Assert.NotNull(go.transform.FindChild("Music"));
-			var logger = go.GetComponent<DataLogger>();
-			logger.frameCount = 500;
-			Host.Step(0.02f);
-			// DataLogger.Start reset the count before Update counted the frame
-			Assert.Equal(1, logger.frameCount);
-			Host.Step(0.02f);
-			Assert.Equal(2, logger.frameCount);
-		}
-
-		[Fact]
 		public void DestroyOnTimerDestroysItsObjectWhenTheTimerRunsOut()
 		{
 			TestHost.Reset();

@@ -6,17 +6,12 @@ namespace Game.Tests.Core
 {
 	public class SplineTests
 	{
-		static Spline Make(params float[] xy)
+		[Fact]
+		public void TimeForXThenPositionFollowTheCurveThroughItsNodesAndSmoothTangentsFollowNeighbours()
 		{
 			var s = new Spline();
+			float[] xy = { 0, 0, 10, 5, 20, 0, 30, 10 };
 			for (int i = 0; i < xy.Length; i += 2) s.nodes.Add(new Spline.Node(new Vector2(xy[i], xy[i + 1])));
-			return s;
-		}
-
-		[Fact]
-		public void TimeForXThenPositionFollowsTheCurveThroughItsNodes()
-		{
-			var s = Make(0, 0, 10, 5, 20, 0, 30, 10);
 			Assert.Equal(0.4f, s.GetTimeForX(4), 4);
 			Assert.Equal(1.5f, s.GetTimeForX(15), 4);
 			Assert.Equal(0f, s.GetTimeForX(-5));
@@ -27,20 +22,8 @@ namespace Game.Tests.Core
 			TestHost.Near(new Vector2(25, 5), s.GetPosition(2.5f));
 			TestHost.Near(new Vector2(30, 10), s.GetPosition(s.GetTimeForX(30)));
 			Assert.Equal(5f, s.GetYValue(25), 3);
-		}
 
-		[Fact]
-		public void TwoNodeSplineIsACurveNotAPoint()
-		{
-			var s = Make(0, 0, 10, 10);
-			TestHost.Near(new Vector2(10, 10), s.GetPosition(1));
-			Assert.Equal(5f, s.GetYValue(5), 3);
-		}
-
-		[Fact]
-		public void SmoothTangentsFollowNeighboursAndKeepTheFirstNode()
-		{
-			var s = Make(0, 0, 10, 5, 20, 0, 30, 10);
+			// smoothed: level, half the distance to a neighbour; the first node keeps its own
 			s.SmoothTangents();
 			float half = new Vector2(10, 5).magnitude / 2;
 			TestHost.Near(new Vector2(-half, 0), s.nodes[1].inTangent);

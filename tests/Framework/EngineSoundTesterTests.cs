@@ -8,34 +8,20 @@ namespace Game.Tests.Framework
 	{
 		static UIRepeatButton Pedal(string name, Transform parent, float x)
 		{
-			var go = new GameObject(name);
-			go.transform.parent = parent;
-			go.transform.position = new Vector3(x, -3, 0);
-			var pedal = go.AddComponent<UIRepeatButton>();
+			var pedal = UITests.Add<UIRepeatButton>(name, parent, x, -3);
 			pedal.frameName = "CarOff";
 			pedal.frameNamePressed = "CarOn";
 			return pedal;
 		}
 
-		static void Hold(params Component[] pedals)
-		{
-			var touches = new Touch[pedals.Length];
-			for (int i = 0; i < pedals.Length; i++)
-				touches[i] = new Touch { fingerId = i, phase = TouchPhase.Stationary, position = Camera.main.WorldToScreenPoint(pedals[i].transform.position) };
-			Host.SetTouches(touches);
-			Host.Step(0.1f);
-		}
+		static void Hold(params Component[] pedals) { UITests.Touch(TouchPhase.Stationary, 0, pedals); }
 
 		[Fact]
 		public void PedalButtonsAndKeysGiveGearRpmAndNeedleAngle()
 		{
-			TestHost.Reset();
-			Sheets.Load();
-			new GameObject("Main Camera", typeof(Camera)).transform.position = new Vector3(0, 0, -10);
-			var ui = new GameObject("UI", typeof(UISystem)).GetComponent<UISystem>();
-			var pedals = new GameObject("Pedals");
-			pedals.transform.parent = ui.transform;
-			ui.initialBaseElement = pedals.AddComponent<UIController>();
+			UISystem ui = UITests.Build();
+			var pedals = UITests.Add<UIController>("Pedals", ui.transform);
+			ui.initialBaseElement = pedals;
 			var tester = new GameObject("Tester").AddComponent<EngineSoundTester>();
 			tester.engineSoundSystem = new GameObject("Engine").AddComponent<EngineSoundSystem>();
 			tester.accelButton = Pedal("Accel", pedals.transform, 4);

@@ -1,4 +1,3 @@
-using System.Reflection;
 using GarviRio;
 using UnityEngine;
 using Xunit;
@@ -7,19 +6,10 @@ namespace Game.Tests.Framework
 {
 	public class ProfileTests
 	{
-		// A fresh persistent folder and an empty profile; CoinsManager's cached total forgotten.
-		static GameDatabase FreshProfile()
-		{
-			TestHost.Reset();
-			GameDatabase.Instance.Load();
-			typeof(CoinsManager).GetField("totalCoinsCached", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1);
-			return GameDatabase.Instance;
-		}
-
 		[Fact]
 		public void GameDatabaseSavesLoadsAndErasesAcrossInstances()
 		{
-			FreshProfile();
+			TestHost.Reset();
 			var db = new GameDatabase();
 			db.SetValue("Coins", 5);
 			db.SetValue("SoundEnabled", false);
@@ -54,7 +44,8 @@ namespace Game.Tests.Framework
 		[Fact]
 		public void CoinsManagerStartsWithStartingCoinsAndRefusesToGoShort()
 		{
-			var db = FreshProfile();
+			TestHost.Reset();
+			var db = GameDatabase.Instance;
 			CoinsManager.SetStartingCoins(1000);
 			Assert.Equal(1000, CoinsManager.GetTotalCoins());
 			Assert.Equal("1000", db.GetValue(CoinsManager.TotalCoinsDatabaseKey));
@@ -71,7 +62,8 @@ namespace Game.Tests.Framework
 		[Fact]
 		public void GameAccountSeedsTotalCoinsOnceAndGameDatabaseValueFormatsAKey()
 		{
-			var db = FreshProfile();
+			TestHost.Reset();
+			var db = GameDatabase.Instance;
 			var account = new GameObject("Account").AddComponent<GameAccount>();
 			Host.Step(0.1f);
 			Assert.Equal(0, db.GetValue<int>("TotalCoins"));

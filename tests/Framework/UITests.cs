@@ -14,7 +14,7 @@ namespace Game.Tests.Framework
 		static Transform ui;
 
 		// A camera 5 units high from its centre (1 unit = 72 px) and a UI root holding the UISystem.
-		static UISystem Build()
+		internal static UISystem Build()
 		{
 			TestHost.Reset();
 			Sheets.Load();
@@ -23,7 +23,7 @@ namespace Game.Tests.Framework
 			return ui.GetComponent<UISystem>();
 		}
 
-		static T Add<T>(string name, Transform parent, float x = 0, float y = 0) where T : UIElement
+		internal static T Add<T>(string name, Transform parent, float x = 0, float y = 0) where T : UIElement
 		{
 			var go = new GameObject(name);
 			go.transform.parent = parent;
@@ -41,14 +41,18 @@ namespace Game.Tests.Framework
 			return button;
 		}
 
-		static void Touch(Component target, TouchPhase phase, float dx = 0)
+		// One frame of touches, a finger on each target (dx pixels to its right).
+		internal static void Touch(TouchPhase phase, float dx, params Component[] targets)
 		{
-			Vector3 p = Camera.main.WorldToScreenPoint(target.transform.position);
-			Host.SetTouches(new Touch { position = new Vector2(p.x + dx, p.y), phase = phase });
+			Host.SetTouches(targets.Select((target, i) =>
+			{
+				Vector3 p = Camera.main.WorldToScreenPoint(target.transform.position);
+				return TestHost.Touch(i, p.x + dx, p.y, phase);
+			}).ToArray());
 			Host.Step(0.1f);
 		}
 
-		static void Tap(Component target) { Touch(target, TouchPhase.Began); }
+		static void Tap(Component target) { Touch(TouchPhase.Began, 0, target); }
 
 		static UIEffect Effect(UIEffect.EffectType type, float finish)
 		{
@@ -196,7 +200,7 @@ namespace Game.Tests.Framework
 			var held = new List<bool>();
 			foreach (float dx in new[] { 0f, 30f, 40f })
 			{
-				Touch(gas, TouchPhase.Stationary, dx);
+				Touch(TouchPhase.Stationary, dx, gas);
 				held.Add(gas.ButtonHeld);
 			}
 			Host.Step(0.1f);

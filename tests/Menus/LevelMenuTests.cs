@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using GarviRio;
 using GarviRio.UI;
 using UnityEngine;
@@ -74,20 +73,18 @@ namespace Game.Tests.Menus
 		[Fact]
 		public void TheEditorParsesEveryLevelAndWritesTheHeadersTheDeviceReads()
 		{
-			FieldInfo defs = typeof(RacingLevelMenu).GetField("levelDefs", BindingFlags.NonPublic | BindingFlags.Static);
 			string dataPath = TestHost.Reset();
 			Directory.CreateDirectory(dataPath + "/Resources/Levels");
 			foreach (string level in Directory.GetFiles(TestHost.Root + "/Assets/Resources/Levels"))
 				File.Copy(level, dataPath + "/Resources/Levels/" + Path.GetFileName(level));
 			Host.DataPath = dataPath;
 			Host.IsEditor = true;
-			defs.SetValue(null, null);
 			RacingLevelMenu.LoadLevelDefs();
 			string[] editor = RacingLevelMenu.LevelDefs.Select(l => l.level + l.name + l.tier + l.cost).ToArray();
 			Assert.Equal(File.ReadAllText(TestHost.Root + "/Assets/Resources/LevelHeaders.txt"), File.ReadAllText(dataPath + "/Resources/LevelHeaders.txt"));
 
 			Host.IsEditor = false;
-			defs.SetValue(null, null);
+			TestHost.Forget(typeof(RacingLevelMenu), "levelDefs", null);
 			RacingLevelMenu.LoadLevelDefs();
 			Assert.Equal(editor, RacingLevelMenu.LevelDefs.Select(l => l.level + l.name + l.tier + l.cost).ToArray());
 			Assert.Equal(6, editor.Length);

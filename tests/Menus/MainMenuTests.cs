@@ -11,10 +11,7 @@ namespace Game.Tests.Menus
 		[Fact]
 		public void SplashWarmsSheetsHeadersAndPartsThenLoadsTheMenu()
 		{
-			typeof(RacingLevelMenu).GetField("levelDefs", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			typeof(VehicleParts).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			TestHost.Reset();
-			Scenes.Register();
+			Menu.Profile();
 			Host.LoadScene(0);
 			Menu.Step(3);
 			Assert.Equal("Splash", Application.loadedLevelName);
@@ -66,28 +63,22 @@ namespace Game.Tests.Menus
 			Assert.True(AdMobUnityPlugin.AdsShown);
 		}
 
+		// The rating request at view 10 and the promotion at view 22 open in the two tests below.
 		[Fact]
-		public void TheSavedRouteWinsAndIsResetToTheMainMenu()
+		public void TheSavedRouteWinsAndIsResetAndAGivenRatingIsNotAskedAgain()
 		{
 			Menu.Start(RouteController.databaseKey, "GarageMenu");
 			Assert.Equal("GarageMenu", Menu.Shown);
 			Assert.Equal("MainMenu", GameDatabase.Instance.GetValue<string>(RouteController.databaseKey));
-		}
-
-		[Theory]
-		[InlineData(9, false, "RequestRatingDialog")]
-		[InlineData(79, true, "MainMenu")]
-		[InlineData(21, false, "OfferPromoDialog")]
-		public void ViewCountsOpenTheRatingRequestOrThePromotion(int views, bool rated, string shown)
-		{
-			Menu.Start(MainMenuController.numberOfViewsGameDatabaseKey, views, RequestRatingController.hasProvidedRatingKey, rated);
-			Assert.Equal(shown, Menu.Shown);
+			Menu.Start(MainMenuController.numberOfViewsGameDatabaseKey, 79, RequestRatingController.hasProvidedRatingKey, true);
+			Assert.Equal("MainMenu", Menu.Shown);
 		}
 
 		[Fact]
 		public void RatingRequestButtonsCountViewsAndSave()
 		{
 			Menu.Start(MainMenuController.numberOfViewsGameDatabaseKey, 9);
+			Assert.Equal("RequestRatingDialog", Menu.Shown);
 			Menu.Tap("RatingAlready");
 			Assert.Equal("RequestRatingDialog", Menu.Shown);
 			Assert.True(Menu.Saved<bool>(RequestRatingController.hasProvidedRatingKey));
@@ -110,6 +101,7 @@ namespace Game.Tests.Menus
 		public void PromotionAsksTheBillingStandInWhichGrantsNothing()
 		{
 			Menu.Start(MainMenuController.numberOfViewsGameDatabaseKey, 21, CoinsManager.TotalCoinsDatabaseKey, 5);
+			Assert.Equal("OfferPromoDialog", Menu.Shown);
 			Menu.Tap("PromoOK");
 			Assert.Equal("coins_promo1", Assert.Single(AndroidPurchases.RequestedItems));
 			Assert.Equal(23, Menu.Saved<int>(MainMenuController.numberOfViewsGameDatabaseKey));

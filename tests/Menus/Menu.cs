@@ -1,4 +1,3 @@
-using System.Reflection;
 using GarviRio;
 using GarviRio.UI;
 using UnityEngine;
@@ -12,18 +11,20 @@ namespace Game.Tests.Menus
 
 		public static void Start(params object[] profile)
 		{
+			Profile(profile);
+			Host.LoadScene(0);
+			Step(32);
+		}
+
+		// A fresh run: the saved profile holds the given key/value pairs and the example's scenes are registered.
+		public static void Profile(params object[] profile)
+		{
 			TestHost.Reset();
-			// The coin cache outlives a profile in one process; a new run starts without it.
-			typeof(CoinsManager).GetField("totalCoinsCached", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1);
 			AndroidPurchases.RequestedItems.Clear();
-			GameDatabase.Instance.Erase();
 			for (int i = 0; i < profile.Length; i += 2)
 				GameDatabase.Instance.SetValue((string)profile[i], profile[i + 1]);
 			GameDatabase.Instance.Save();
 			Scenes.Register();
-			Host.LoadScene(0);
-			Step(30);
-			Step(2);
 		}
 
 		public static void Step(int frames) { Host.Step(frames, Frame); }

@@ -1,27 +1,23 @@
+using Game.Tests.Menus;
 using GarviRio;
 using GarviRio.UI;
 using UnityEngine;
 using Xunit;
 
-namespace Race
+namespace Game.Tests.Race
 {
 	public class RaceTests
 	{
-		const float Frame = 1.0f / 30.0f;
+		const float Frame = Menu.Frame;
 
 		// A fresh profile with the level to race, then the race scene as the example builds it.
-		static string StartRace(string levelName)
+		static void StartRace(string levelName)
 		{
-			string profile = TestHost.Reset();
-			GameDatabase.Instance.Load();
-			GameDatabase.Instance.SetValue("NextLevelName", levelName);
-			GameDatabase.Instance.SetValue("TotalCoins", 500);
-			Scenes.Register();
+			Menu.Profile("NextLevelName", levelName, "TotalCoins", 500);
 			Host.LoadScene(Scenes.RaceSceneName);
-			return profile;
 		}
 
-		static void Step(float seconds) { Host.Step(Mathf.CeilToInt(seconds / Frame), Frame); }
+		static void Step(float seconds) { Menu.Step(Mathf.CeilToInt(seconds / Frame)); }
 		static bool Shown(string name) { return !UISystem.Element(name).IsHidden; }
 		static bool Logged(string line) { return Host.Log.Contains(line); }
 		static AudioSource Music() { return Host.Find<AudioSource>("Music"); }
@@ -138,7 +134,7 @@ namespace Race
 		[Fact]
 		public void PauseMenuResumesSavesTogglesRestartsQuitsAndFinishes()
 		{
-			string profile = StartRace("Level01");
+			StartRace("Level01");
 			GameDatabase.Instance.SetValue("MusicEnabled", true);
 			GameDatabase.Instance.SetValue("SoundEnabled", true);
 			Step(0.8f);
@@ -146,9 +142,8 @@ namespace Race
 			Program.Tap("Music");
 			Program.Tap("Sound");
 			Assert.False(SoundManager.Instance.MusicEnabled || SoundManager.Instance.SoundEnabled);
-			string saved = System.IO.File.ReadAllText(profile + "/GameDatabase.txt");
-			Assert.Contains("\"MusicEnabled\": \"False\"", saved);
-			Assert.Contains("\"SoundEnabled\": \"False\"", saved);
+			Assert.Equal("False", Menu.Saved<string>("MusicEnabled"));
+			Assert.Equal("False", Menu.Saved<string>("SoundEnabled"));
 			Program.Tap("Resume");
 			Assert.True(Logged("[StateMachine] Level: Paused -> Playing"));
 
@@ -180,7 +175,7 @@ namespace Race
 		[Fact]
 		public void ResultsShowTheClearBonusAndCoinsAndRouteBackToTheMenus()
 		{
-			string profile = StartRace("Level02");
+			StartRace("Level02");
 			Step(0.8f);
 			RacingLevel.Instance.TestRaceFinished();
 			Step(2.1f);
@@ -208,7 +203,7 @@ namespace Race
 			Assert.Equal(best, GameDatabase.Instance.GetValue<float>("Level02_BestTime"));
 
 			Program.Tap("Garage");
-			Assert.Contains("\"MainMenuRoute\": \"GarageMenu\"", System.IO.File.ReadAllText(profile + "/GameDatabase.txt"));
+			Assert.Equal("GarageMenu", Menu.Saved<string>(RouteController.databaseKey));
 			Assert.Equal("Menu", Application.loadedLevelName);
 			Assert.True(Shown("GarageMenu"));
 			AssertNoErrors();
@@ -217,11 +212,7 @@ namespace Race
 		[Fact]
 		public void FromTheMenuARaceClearsItsLevelWithItsBestTime()
 		{
-			TestHost.Reset();
-			GameDatabase.Instance.Load();
-			Scenes.Register();
-			Host.LoadScene(0);
-			Step(1f);
+			Menu.Start();
 			Program.Tap("Play");
 			Program.Tap("TierSelector");
 			Assert.True(Shown("RacingLevelMenu"));

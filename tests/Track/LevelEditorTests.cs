@@ -8,11 +8,6 @@ namespace Game.Tests.Track
 {
 	public class LevelEditorTests
 	{
-		static UnityEngine.Touch T(int id, float x, float y, TouchPhase phase, float dx = 0, float dy = 0)
-		{
-			return new UnityEngine.Touch { fingerId = id, position = new Vector2(x, y), phase = phase, deltaPosition = new Vector2(dx, dy) };
-		}
-
 		static T Add<T>(string name, Transform parent) where T : Component
 		{
 			var go = new GameObject(name, typeof(T));
@@ -59,7 +54,7 @@ namespace Game.Tests.Track
 		static bool Shown(string name) { return !UISystem.Instance.GetElement(name).IsHidden; }
 
 		[Fact]
-		public void CreateLevelChoosesAnEnvironmentAndBuildsTheLevelOnAccept()
+		public void CreateLevelChoosesAnEnvironmentBuildsTheLevelOnAcceptAndCancelQuits()
 		{
 			SplineLandscapeEditor editor = Scene();
 			GameDatabase.Instance.SetValue("NextLevelName", "New Track");
@@ -86,12 +81,7 @@ namespace Game.Tests.Track
 			Assert.Equal("Mountains", editor.targetLandscape.environmentName);
 			Assert.False(editor.enabled);
 			Assert.False(Shown("CreateLevel"));
-		}
 
-		[Fact]
-		public void CancelQuitsToTheMenu()
-		{
-			SplineLandscapeEditor editor = Scene();
 			editor.StartCreateLevel();
 			Host.Step(4, 0.1f);
 			Press("Cancel");
@@ -122,16 +112,16 @@ namespace Game.Tests.Track
 			Assert.Equal(0, editor.currentlySelectedNode);
 
 			// node 0 sits at the screen centre: grab it, then hold the finger 36 px higher
-			Host.SetTouches(T(0, 640, 360, TouchPhase.Began));
+			Host.SetTouches(TestHost.Touch(0, 640, 360, TouchPhase.Began));
 			Host.Step(0.1f);
-			Host.SetTouches(T(0, 640, 396, TouchPhase.Stationary));
+			Host.SetTouches(TestHost.Touch(0, 640, 396, TouchPhase.Stationary));
 			Host.Step(0.1f);
 			Assert.Equal(new Vector2(0, 1), editor.targetLandscape.nodes[0].pos);
 			Host.Step(0.1f);
 			// its out-tangent handle is 3 units right: drag it 1 unit up
-			Host.SetTouches(T(0, 748, 396, TouchPhase.Began));
+			Host.SetTouches(TestHost.Touch(0, 748, 396, TouchPhase.Began));
 			Host.Step(0.1f);
-			Host.SetTouches(T(0, 748, 432, TouchPhase.Stationary));
+			Host.SetTouches(TestHost.Touch(0, 748, 432, TouchPhase.Stationary));
 			Host.Step(0.1f);
 			TestHost.Near(new Vector2(3, 1), editor.targetLandscape.nodes[0].outTangent);
 			TestHost.Near(new Vector2(0, 1), editor.targetLandscape.nodes[0].pos);
@@ -166,21 +156,21 @@ namespace Game.Tests.Track
 			Assert.Single(Object.FindObjectsOfType(typeof(LevelEditorCamera)));
 
 			Host.Step(0.1f);
-			Host.SetTouches(T(0, 600, 360, TouchPhase.Stationary), T(1, 680, 360, TouchPhase.Stationary));
+			Host.SetTouches(TestHost.Touch(0, 600, 360, TouchPhase.Stationary), TestHost.Touch(1, 680, 360, TouchPhase.Stationary));
 			Host.Step(0.1f);
-			Host.SetTouches(T(0, 560, 360, TouchPhase.Moved), T(1, 720, 360, TouchPhase.Moved));
+			Host.SetTouches(TestHost.Touch(0, 560, 360, TouchPhase.Moved), TestHost.Touch(1, 720, 360, TouchPhase.Moved));
 			Host.Step(0.1f);
 			// 80 px wider at 40 units per 720 px
 			Assert.Equal(20 - 80 * 40 / 720f, camera.orthographicSize, 3);
-			Host.SetTouches(T(0, 0, 360, TouchPhase.Moved), T(1, 1280, 360, TouchPhase.Moved));
+			Host.SetTouches(TestHost.Touch(0, 0, 360, TouchPhase.Moved), TestHost.Touch(1, 1280, 360, TouchPhase.Moved));
 			Host.Step(0.1f);
 			Assert.Equal(5, camera.orthographicSize);
 
 			Host.Step(0.1f);
-			Host.SetTouches(T(0, 640, 360, TouchPhase.Moved, 72, 0));
+			Host.SetTouches(TestHost.Touch(0, 640, 360, TouchPhase.Moved, 72, 0));
 			Host.Step(0.1f);
 			TestHost.Near(new Vector3(99, 0, -10), camera.transform.position);
-			Host.SetTouches(T(0, 640, 360, TouchPhase.Moved, 72000, -72000));
+			Host.SetTouches(TestHost.Touch(0, 640, 360, TouchPhase.Moved, 72000, -72000));
 			Host.Step(0.1f);
 			TestHost.Near(new Vector3(0, 100, -10), camera.transform.position);
 

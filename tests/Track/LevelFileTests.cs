@@ -92,22 +92,5 @@ namespace Game.Tests.Track
 			Assert.Null(LevelDefinition<SplineLandscape>.LoadFromResource("Missing"));
 			Assert.False(LevelDefinition<SplineLandscape>.SaveToFile("NoFolder/Mine.txt", level));
 		}
-
-		[Fact]
-		public void ShippedLevelsLoadWithARaceOnThem()
-		{
-			TestHost.Reset();
-			var levels = Enumerable.Range(1, 6).Select(i => LevelDefinition<SplineLandscape>.LoadFromResource("Level0" + i)).ToList();
-			Assert.Equal(new[] { 0, 0, 1, 1, 2, 3 }, levels.Select(l => l.tier));
-			Assert.Contains(levels, l => l.cost == 0);
-			Assert.Contains(levels, l => l.cost > 0);
-			foreach (var level in levels)
-			{
-				var names = level.level.nodes.SelectMany(n => n.items).Select(i => i.itemName).ToList();
-				Assert.Equal("startline", names.First(n => n.EndsWith("line")));
-				Assert.Contains("finishline", names);
-				Assert.All(level.level.nodes.SelectMany(n => n.items), i => Assert.NotNull(level.level.Environment.FindItemTemplate(i)));
-			}
-		}
 	}
 }

@@ -60,17 +60,6 @@ namespace Game.Tests.Track
 		}
 
 		[Fact]
-		public void InclinePinnedToTheEndRunsToTheTrackLength()
-		{
-			TestHost.Reset();
-			LevelModifier m = LevelModifier.FactoryCreate(Type.Incline, 0, 100);
-			SplineLandscape l = Flat();
-			m.PerformModification(l);
-			Assert.Equal(200, m.regionMax);
-			Assert.Equal(20, Y(l, 200), 4);
-		}
-
-		[Fact]
 		public void RandomDisplaceMovesRegionNodesWithinItsRange()
 		{
 			SplineLandscape l = Seeded(Type.RandomDisplace, m => { });

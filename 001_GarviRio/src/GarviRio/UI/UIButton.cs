@@ -19,7 +19,6 @@ public class UIButton : UIElement
     private bool pressEnabled = true;
     public bool PressEnabled
     {
-        get { return pressEnabled; }
         set { pressEnabled = value; }
     }
 
