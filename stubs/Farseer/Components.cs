@@ -1,7 +1,6 @@
 // Stand-in for the Farseer Unity port's glue components (global namespace): the world, body and shape components.
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Factories;
-using Microsoft.Xna.Framework;
 using UnityEngine;
 
 public class FSWorldComponent : MonoBehaviour
@@ -13,20 +12,20 @@ public class FSWorldComponent : MonoBehaviour
 	void Awake()
 	{
 		instance = this;
-		PhysicsWorld = new World(new FVector2(0f, -9.82f));
+		PhysicsWorld = new World();
 	}
 }
 
 public class FSBodyComponent : MonoBehaviour
 {
-	public FSBody body;
+	FSBody body;
 
 	// Made on first use in the world of FSWorldComponent.
 	public FSBody PhysicsBody
 	{
 		get
 		{
-			if (body == null) body = BodyFactory.CreateBody(FSWorldComponent.PhysicsWorld, this);
+			if (body == null) body = BodyFactory.CreateBody(FSWorldComponent.PhysicsWorld);
 			return body;
 		}
 	}

@@ -7,7 +7,7 @@ namespace UnityEngine
 	{
 		public static float deltaTime { get; private set; }
 		public static float smoothDeltaTime { get { return deltaTime; } }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedDeltaTime { get; } = 0.02f;
 		public static float time { get; private set; }
 		public static int frameCount { get; private set; }
 
@@ -23,7 +23,6 @@ namespace UnityEngine
 			deltaTime = 0;
 			time = 0;
 			frameCount = 0;
-			fixedDeltaTime = 0.02f;
 		}
 	}
 

@@ -1,5 +1,6 @@
 // Stand-in for Unity's Component, Behaviour, MonoBehaviour and Transform, the coroutine yield types and the script
-// attributes. Transform keeps a hierarchy of local position, rotation and scale, and answers world values from it.
+// attributes. Transform keeps a hierarchy of local position, rotation and scale, and answers world position and rotation
+// from it (scale stays local).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,26 +16,12 @@ namespace UnityEngine
 		public Camera camera { get { return GetComponent<Camera>(); } }
 
 		public T GetComponent<T>() where T : Component { return _gameObject.GetComponent<T>(); }
-		public T[] GetComponents<T>() where T : Component { return _gameObject.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() where T : Component { return _gameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return _gameObject.GetComponentsInChildren<T>(); }
 	}
 
 	public class Behaviour : Component
 	{
-		bool _enabled = true;
-
-		public bool enabled
-		{
-			get { return _enabled; }
-			set
-			{
-				if (_enabled == value) return;
-				_enabled = value;
-				MonoBehaviour mb = this as MonoBehaviour;
-				if (mb != null && mb.awoken && !destroyed && gameObject.activeInHierarchy) Host.Send(mb, value ? "OnEnable" : "OnDisable");
-			}
-		}
+		public bool enabled { get; set; } = true;
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -66,31 +53,25 @@ namespace UnityEngine
 			set { localRotation = _parent != null ? Quaternion.Inverse(_parent.rotation) * value : value; }
 		}
 
-		public Vector3 lossyScale { get { return _parent != null ? Vector3.Scale(_parent.lossyScale, localScale) : localScale; } }
-
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
 
-		// Like Unity 4: setting the parent keeps the world position, rotation and scale.
+		// Like Unity 4: setting the parent keeps the world position and rotation.
 		public Transform parent
 		{
 			get { return _parent; }
 			set
 			{
-				Vector3 world = position, scale = lossyScale;
+				Vector3 world = position;
 				Quaternion worldRotation = rotation;
 				if ((object)_parent != null) _parent.children.Remove(this);
 				_parent = value;
 				if ((object)value != null) value.children.Add(this);
 				position = world;
 				rotation = worldRotation;
-				Vector3 ps = value != null ? value.lossyScale : Vector3.one;
-				localScale = new Vector3(Divide(scale.x, ps.x), Divide(scale.y, ps.y), Divide(scale.z, ps.z));
 			}
 		}
-
-		static float Divide(float a, float b) { return b != 0 ? a / b : a; }
 
 		internal void Detach()
 		{
@@ -102,14 +83,13 @@ namespace UnityEngine
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
-			Vector3 q = localPosition + localRotation * Vector3.Scale(localScale, p);
+			Vector3 q = localPosition + localRotation * p;
 			return _parent != null ? _parent.TransformPoint(q) : q;
 		}
 
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
-			Vector3 q = Quaternion.Inverse(localRotation) * ((_parent != null ? _parent.InverseTransformPoint(p) : p) - localPosition);
-			return new Vector3(Divide(q.x, localScale.x), Divide(q.y, localScale.y), Divide(q.z, localScale.z));
+			return Quaternion.Inverse(localRotation) * ((_parent != null ? _parent.InverseTransformPoint(p) : p) - localPosition);
 		}
 
 		public Transform FindChild(string name)
@@ -122,38 +102,32 @@ namespace UnityEngine
 		public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
 	}
 
-	public class YieldInstruction
-	{
-	}
-
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal MonoBehaviour owner;
-		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+		internal IEnumerator routine;
 		internal bool done, atEndOfFrame;
 		internal int resumeFrame;
 		internal float resumeTime;
-		internal Coroutine waitFor;
 	}
 
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal float seconds;
 
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction
+	public sealed class WaitForEndOfFrame
 	{
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		internal Type[] types;
+		internal Type type;
 
-		public RequireComponent(Type type) { types = new Type[] { type }; }
-		public RequireComponent(Type type, Type type2) { types = new Type[] { type, type2 }; }
+		public RequireComponent(Type type) { this.type = type; }
 	}
 
 	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]

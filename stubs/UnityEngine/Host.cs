@@ -15,7 +15,7 @@ namespace UnityEngine
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>();
 		static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
-		static bool inFrame, quitSent;
+		static bool inFrame;
 		static object pendingLevel;
 
 		internal static readonly HashSet<object> held = new HashSet<object>();
@@ -35,7 +35,6 @@ namespace UnityEngine
 		public static bool QuitRequested { get; internal set; }
 		public static List<string> OpenedUrls { get; } = new List<string>();
 		public static List<string> Log { get; } = new List<string>();
-		public static int FrameCount { get { return Time.frameCount; } }
 
 		static Host()
 		{
@@ -68,7 +67,6 @@ namespace UnityEngine
 			loadedLevelName = "";
 			ResetSettings();
 			QuitRequested = false;
-			quitSent = false;
 			OpenedUrls.Clear();
 			Log.Clear();
 			Resources.ClearCache();
@@ -137,11 +135,6 @@ namespace UnityEngine
 			foreach (Object o in pendingDestroy.ToArray())
 				if (!o.destroyed) DestroyNow(o);
 			pendingDestroy.Clear();
-			if (QuitRequested && !quitSent)
-			{
-				quitSent = true;
-				Broadcast("OnApplicationQuit");
-			}
 			inFrame = false;
 			if (pendingLevel != null)
 			{
@@ -158,7 +151,7 @@ namespace UnityEngine
 				Step(deltaTime);
 		}
 
-		public static void SetTouches(params Touch[] touches) { pendingTouches = touches ?? new Touch[0]; }
+		public static void SetTouches(params Touch[] touches) { pendingTouches = touches; }
 		public static void SetMousePosition(Vector3 position) { mousePosition = position; }
 		public static void SetMouseButton(int button, bool down) { SetHeld(button, down); }
 		public static void SetKey(KeyCode key, bool down) { SetHeld(key, down); }
@@ -231,7 +224,6 @@ namespace UnityEngine
 			if (mb == null || !mb.gameObject.activeInHierarchy) return;
 			mb.awoken = true;
 			Send(mb, "Awake");
-			if (mb.enabled && !mb.destroyed) Send(mb, "OnEnable");
 		}
 
 		internal static void RequestDestroy(Object o)
@@ -269,11 +261,7 @@ namespace UnityEngine
 		{
 			if (c.destroyed) return;
 			MonoBehaviour mb = c as MonoBehaviour;
-			if (mb != null && mb.awoken)
-			{
-				if (mb.enabled) Send(mb, "OnDisable");
-				Send(mb, "OnDestroy");
-			}
+			if (mb != null && mb.awoken) Send(mb, "OnDestroy");
 			c.destroyed = true;
 			live.Remove(c);
 		}
@@ -310,8 +298,7 @@ namespace UnityEngine
 			if (method == null) return;
 			try
 			{
-				IEnumerator routine = method.Invoke(target, null) as IEnumerator;
-				if (routine != null) StartCoroutine(target, routine);
+				method.Invoke(target, null);
 			}
 			catch (TargetInvocationException e)
 			{
@@ -325,7 +312,7 @@ namespace UnityEngine
 		{
 			Coroutine co = new Coroutine();
 			co.owner = owner;
-			co.stack.Push(routine);
+			co.routine = routine;
 			Advance(co);
 			if (!co.done) coroutines.Add(co);
 			return co;
@@ -342,7 +329,6 @@ namespace UnityEngine
 					continue;
 				}
 				if (co.atEndOfFrame != endOfFrame || co.resumeFrame > Time.frameCount || co.resumeTime > Time.time) continue;
-				if (co.waitFor != null && !co.waitFor.done) continue;
 				Advance(co);
 			}
 			coroutines.RemoveAll(c => c.done);
@@ -350,46 +336,31 @@ namespace UnityEngine
 
 		static void Advance(Coroutine co)
 		{
-			co.waitFor = null;
 			co.atEndOfFrame = false;
 			co.resumeTime = 0;
 			co.resumeFrame = Time.frameCount + 1;
-			while (co.stack.Count > 0)
+			bool more;
+			try
 			{
-				IEnumerator top = co.stack.Peek();
-				bool more;
-				try
-				{
-					more = top.MoveNext();
-				}
-				catch (Exception e)
-				{
-					Debug.LogException(e);
-					more = false;
-					co.stack.Clear();
-					break;
-				}
-				if (!more)
-				{
-					co.stack.Pop();
-					continue;
-				}
-				object y = top.Current;
-				if (y is IEnumerator)
-				{
-					co.stack.Push((IEnumerator)y);
-					continue;
-				}
-				if (y is WaitForSeconds) co.resumeTime = Time.time + ((WaitForSeconds)y).seconds;
-				else if (y is WaitForEndOfFrame)
-				{
-					co.atEndOfFrame = true;
-					co.resumeFrame = inFrame ? Time.frameCount : Time.frameCount + 1;
-				}
-				else if (y is Coroutine) co.waitFor = (Coroutine)y;
+				more = co.routine.MoveNext();
+			}
+			catch (Exception e)
+			{
+				Debug.LogException(e);
+				more = false;
+			}
+			if (!more)
+			{
+				co.done = true;
 				return;
 			}
-			co.done = true;
+			object y = co.routine.Current;
+			if (y is WaitForSeconds) co.resumeTime = Time.time + ((WaitForSeconds)y).seconds;
+			else if (y is WaitForEndOfFrame)
+			{
+				co.atEndOfFrame = true;
+				co.resumeFrame = inFrame ? Time.frameCount : Time.frameCount + 1;
+			}
 		}
 
 		// ---- Instantiate ----

@@ -12,7 +12,6 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0,
 		Space = 32,
 		N = 110,
 		UpArrow = 273,

@@ -27,16 +27,6 @@ namespace UnityEngine
 
 		public static implicit operator bool(Object o) { return (object)o != null && !o.destroyed; }
 
-		public override bool Equals(object o)
-		{
-			if (o == null) return destroyed;
-			return ReferenceEquals(this, o);
-		}
-
-		public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
-
-		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
-
 		public static void Destroy(Object obj)
 		{
 			if (obj) Host.RequestDestroy(obj);
@@ -92,8 +82,6 @@ namespace UnityEngine
 		public int layer;
 		internal bool _activeSelf = true, dontDestroyOnLoad;
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name, params Type[] components)
 		{
 			this.name = name;
@@ -104,31 +92,27 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return _transform; } }
-		public GameObject gameObject { get { return this; } }
 
-		public bool activeSelf { get { return _activeSelf; } }
 		public bool activeInHierarchy { get { return _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 
-		// Like Unity: components of an inactive object get Awake when it is first activated, OnEnable/OnDisable as it changes.
+		// Like Unity: components of an inactive object get Awake when it is first activated.
 		public void SetActive(bool value)
 		{
 			if (_activeSelf == value) return;
 			bool parentActive = transform.parent == null || transform.parent.gameObject.activeInHierarchy;
 			_activeSelf = value;
-			if (parentActive && !destroyed) Activated(value);
+			if (value && parentActive && !destroyed) Activated();
 		}
 
-		void Activated(bool active)
+		void Activated()
 		{
 			foreach (Component c in components.ToArray())
 			{
 				MonoBehaviour mb = c as MonoBehaviour;
-				if (mb == null || mb.destroyed) continue;
-				if (!mb.awoken) { if (active) Host.Awaken(mb); }
-				else if (mb.enabled) Host.Send(mb, active ? "OnEnable" : "OnDisable");
+				if (mb != null && !mb.destroyed && !mb.awoken) Host.Awaken(mb);
 			}
 			foreach (Transform child in transform)
-				if (child.gameObject._activeSelf) child.gameObject.Activated(active);
+				if (child.gameObject._activeSelf) child.gameObject.Activated();
 		}
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -136,8 +120,7 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type r in req.types)
-					if (GetComponent(r) == null) AddComponent(r);
+				if (GetComponent(req.type) == null) AddComponent(req.type);
 			Component c = AddComponentNoAwake(type);
 			Host.Awaken(c);
 			return c;
@@ -167,12 +150,6 @@ namespace UnityEngine
 			foreach (Component c in components)
 				if (!c.destroyed && c is T) found.Add((T)c);
 			return found.ToArray();
-		}
-
-		public T GetComponentInChildren<T>() where T : Component
-		{
-			T[] all = GetComponentsInChildren<T>();
-			return all.Length > 0 ? all[0] : null;
 		}
 
 		public T[] GetComponentsInChildren<T>() where T : Component

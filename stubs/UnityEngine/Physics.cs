@@ -14,30 +14,17 @@ namespace UnityEngine
 
 	public class BoxCollider : Collider
 	{
-		public Vector3 center { get; set; }
 		public Vector3 size { get; set; } = Vector3.one;
 
-		// World-space box around the turned and scaled collider.
-		public override Bounds bounds
-		{
-			get
-			{
-				Quaternion r = transform.rotation;
-				Vector3 s = Vector3.Scale(transform.lossyScale, size) * 0.5f;
-				Vector3 ax = r * new Vector3(s.x, 0, 0), ay = r * new Vector3(0, s.y, 0), az = r * new Vector3(0, 0, s.z);
-				Vector3 e = new Vector3(Mathf.Abs(ax.x) + Mathf.Abs(ay.x) + Mathf.Abs(az.x), Mathf.Abs(ax.y) + Mathf.Abs(ay.y) + Mathf.Abs(az.y), Mathf.Abs(ax.z) + Mathf.Abs(ay.z) + Mathf.Abs(az.z));
-				return new Bounds(transform.TransformPoint(center), e * 2);
-			}
-		}
+		// World-space box at the object's position (rotation and scale stay plain).
+		public override Bounds bounds { get { return new Bounds(transform.position, size); } }
 	}
 
 	public struct RaycastHit
 	{
 		public float distance { get; set; }
-		public Vector3 point { get; set; }
 		public Vector3 normal { get; set; }
 		public Collider collider { get; set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public struct LayerMask
@@ -73,7 +60,6 @@ namespace UnityEngine
 				if (hit && enter >= hitInfo.distance) continue;
 				hit = true;
 				hitInfo.distance = enter;
-				hitInfo.point = ray.GetPoint(enter);
 				hitInfo.normal = normal;
 				hitInfo.collider = c;
 			}

@@ -7,7 +7,6 @@ namespace UnityEngine
 	{
 		public float orthographicSize { get; set; } = 5f;
 		public float aspect { get { return Screen.width / (float)Screen.height; } }
-		public float pixelWidth { get { return Screen.width; } }
 		public float pixelHeight { get { return Screen.height; } }
 
 		public static Camera main
@@ -51,7 +50,6 @@ namespace UnityEngine
 		public Vector2[] uv { get; set; } = new Vector2[0];
 		public int[] triangles { get; set; } = new int[0];
 		public Color[] colors { get; set; } = new Color[0];
-		public Vector3[] normals { get; set; } = new Vector3[0];
 
 		public void Clear()
 		{
@@ -59,15 +57,9 @@ namespace UnityEngine
 			uv = new Vector2[0];
 			triangles = new int[0];
 			colors = new Color[0];
-			normals = new Vector3[0];
 		}
 
-		public void RecalculateNormals()
-		{
-			normals = new Vector3[vertices.Length];
-			for (int i = 0; i < normals.Length; i++)
-				normals[i] = new Vector3(0, 0, -1);
-		}
+		public void RecalculateNormals() { }
 
 		public void Optimize() { }
 	}
@@ -95,9 +87,8 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		public Material(Shader shader) { this.shader = shader; }
+		public Material(Shader shader) { }
 
-		public Shader shader { get; set; }
 		public Texture mainTexture { get; set; }
 		public Color color { get; set; } = Color.white;
 	}

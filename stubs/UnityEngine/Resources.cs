@@ -53,8 +53,8 @@ namespace UnityEngine
 			{
 				case ".png":
 					// width and height are big-endian ints in the IHDR chunk
-					int w = bytes.Length >= 24 ? (bytes[16] << 24) | (bytes[17] << 16) | (bytes[18] << 8) | bytes[19] : 0;
-					int h = bytes.Length >= 24 ? (bytes[20] << 24) | (bytes[21] << 16) | (bytes[22] << 8) | bytes[23] : 0;
+					int w = (bytes[16] << 24) | (bytes[17] << 16) | (bytes[18] << 8) | bytes[19];
+					int h = (bytes[20] << 24) | (bytes[21] << 16) | (bytes[22] << 8) | bytes[23];
 					asset = new Texture2D(w, h);
 					break;
 				case ".wav":
@@ -91,13 +91,11 @@ namespace UnityEngine
 
 	public enum TextureWrapMode
 	{
-		Repeat,
-		Clamp
+		Repeat
 	}
 
 	public enum TextureFormat
 	{
-		ARGB32 = 5,
 		RGBA32 = 4
 	}
 
@@ -140,8 +138,6 @@ namespace UnityEngine
 		{
 			Array.Copy(colors, Pixels, Math.Min(colors.Length, Pixels.Length));
 		}
-
-		public Color[] GetPixels() { return (Color[])Pixels.Clone(); }
 
 		public void Apply() { }
 	}
