@@ -103,6 +103,10 @@ namespace Game.Tests.Menus
 		{
 			OpenGarage(5000);
 			Assert.Equal(new[] { 60, 50, 60 }, new[] { Meter("HandlingMeter"), Meter("PowerMeter"), Meter("GripMeter") });
+			// the second wheel is remembered, but the next car's wheel list holds one
+			Menu.Tap("Wheels");
+			Menu.Tap("NextItem");
+			Menu.Tap("Car");
 			Menu.Tap("NextItem");
 			Menu.Tap("BigFoot");
 			Menu.Tap("ConfirmOK");
@@ -118,6 +122,9 @@ namespace Game.Tests.Menus
 
 			Menu.Tap("Wheels");
 			Assert.Equal("Mud ", Item);
+			Menu.Tap("GarageBack");
+			Menu.Step(2);
+			Assert.Equal("MainMenu", Menu.Shown);
 		}
 
 		[Fact]

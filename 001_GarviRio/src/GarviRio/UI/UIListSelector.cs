@@ -27,7 +27,8 @@ public class UIListSelector : UIElement
     private int itemIndex;
 
     /// <summary>
-    /// Keeps the list and raises OnNewItemGenerated for the item at initialIndex at once.
+    /// Keeps the list and raises OnNewItemGenerated for the item at initialIndex at once, wrapping
+    /// an index past the end into the list as Previous/Next do.
     /// </summary>
     public void CreateItemList(List<object> items, int initialIndex)
     {
@@ -62,6 +63,7 @@ public class UIListSelector : UIElement
         {
             return;
         }
+        itemIndex = index % items.Count;
         if (OnNewItemGenerated != null)
         {
             ListSelectorEventArgs e = new ListSelectorEventArgs();
