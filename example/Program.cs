@@ -1,8 +1,8 @@
-// The start: does the engine's part (scenes in build order, frames, input) and no more. Written by the menus work.
+// The start: does the engine's part (scenes in build order, frames, input) and no more.
 // Standard input takes one command a line, standing for a player:
-//   tap <ElementName>        touch the shown UI element of that name, spaces allowed (down one frame, up the next)
+//   tap <ElementName>        touch the shown UI element of that name, spaces allowed (down one frame, up the next);
+//                            in the editor (UNITY_IS_EDITOR=1) click it with the mouse instead
 // After each command it names the scene when it changes and the screens shown ("[shown: ...]").
-//   key <KeyCode> down|up    hold or release a key
 //   step <n>                 run n frames of 1/30 s
 //   load <scene>             open a scene by name or build index, as the editor does (e.g. the race level after
 //                            the main menu's SetNextLevel names a level with no file yet: its editor makes it)
@@ -39,9 +39,6 @@ public static class Program
 				case "tap":
 					Tap(line.Trim().Substring(4).Trim());
 					break;
-				case "key":
-					Host.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true), words[2] == "down");
-					break;
 				case "step":
 					Host.Step(int.Parse(words[1]), FrameTime);
 					break;
@@ -59,7 +56,7 @@ public static class Program
 				case "quit":
 					return;
 				default:
-					Console.WriteLine("Commands: tap <ElementName>, key <KeyCode> down|up, step <n>, load <scene>, quit");
+					Console.WriteLine("Commands: tap <ElementName>, step <n>, load <scene>, quit");
 					break;
 				}
 			}
@@ -94,7 +91,9 @@ public static class Program
 	}
 
 	/// <summary>
-	/// Touches the middle of the named element on screen: down for one frame, up the next.
+	/// Touches the middle of the named element on screen: down for one frame, up the next. The
+	/// editor's InputManager reads the mouse, so there it clicks with button 0 instead, held for two
+	/// frames: the UI reads the touch that InputManager's updater made in the frame before.
 	/// </summary>
 	public static void Tap(string elementName)
 	{
@@ -107,6 +106,15 @@ public static class Program
 		}
 		Vector3 screen = Camera.main.WorldToScreenPoint(element.transform.position);
 		Vector2 position = new Vector2(screen.x, screen.y);
+		if (Application.isEditor)
+		{
+			Host.SetMousePosition(screen);
+			Host.SetMouseButton(0, true);
+			Host.Step(2, FrameTime);
+			Host.SetMouseButton(0, false);
+			Host.Step(FrameTime);
+			return;
+		}
 		Host.SetTouches(new Touch { position = position, phase = TouchPhase.Began, tapCount = 1 });
 		Host.Step(FrameTime);
 		Host.SetTouches(new Touch { position = position, phase = TouchPhase.Ended, tapCount = 1 });

@@ -61,6 +61,9 @@ namespace Game.Tests.Menus
 			AdMobUnityPlugin.AdsShown = true;
 			MainMenuController.RefreshAdmobStatus(false);
 			Assert.True(AdMobUnityPlugin.AdsShown);
+			// the editor's input is the mouse: the start's tap clicks
+			Menu.Tap("Play");
+			Assert.Equal("TierMenu", Menu.Shown);
 		}
 
 		// The rating request at view 10 and the promotion at view 22 open in the two tests below.
