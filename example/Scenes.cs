@@ -123,7 +123,7 @@ public static partial class Scenes
 		levels.nextTier = AddButton(levels.transform, "NextTier", 6, -8, "TierNext");
 		levels.totalCoins = AddLabel(levels.transform, "LevelsCoins", 12, 8, "");
 		levels.tierTitle = AddLabel(levels.transform, "TierTitle", 0, -5, "");
-		levels.tierNames = new string[] { "Forest", "Snow", "Desert", "City" };
+		levels.tierNames = new string[] { "Forest", "Snow", "Desert", "City", " Forest Extreme" };
 		levels.tierCrumbs = new UIElement[levels.tierNames.Length];
 		for (int t = 0; t < levels.tierNames.Length; t++)
 		{

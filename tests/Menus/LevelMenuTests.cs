@@ -87,7 +87,7 @@ namespace Game.Tests.Menus
 			TestHost.Forget(typeof(RacingLevelMenu), "levelDefs", null);
 			RacingLevelMenu.LoadLevelDefs();
 			Assert.Equal(editor, RacingLevelMenu.LevelDefs.Select(l => l.level + l.name + l.tier + l.cost).ToArray());
-			Assert.Equal(6, editor.Length);
+			Assert.Equal(7, editor.Length);
 		}
 
 		[Fact]

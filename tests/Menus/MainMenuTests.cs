@@ -20,7 +20,7 @@ namespace Game.Tests.Menus
 			Menu.Step(27);
 			Assert.Equal("Menu", Application.loadedLevelName);
 			Assert.NotNull(SpriteSheet.FindSprite("JumboRC"));
-			Assert.Equal(new[] { "Level01", "Level02", "Level03", "Level04", "Level05", "Level06" }, RacingLevelMenu.LevelDefs.ConvertAll(l => l.level));
+			Assert.Equal(new[] { "Level01", "Level02", "Level03", "Level04", "Level05", "Level06", "Level07" }, RacingLevelMenu.LevelDefs.ConvertAll(l => l.level));
 			Assert.NotNull(typeof(VehicleParts).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
 		}
 
