@@ -12,7 +12,7 @@ namespace Game.Tests.Core
 		[Fact]
 		public void EditorPlacesReplacesAndErasesTilesUnderTheMouse()
 		{
-			TestHost.Reset();
+			string dir = TestHost.Reset();
 			var cam = new GameObject("Camera", typeof(Camera)).GetComponent<Camera>();
 			cam.transform.position = new Vector3(5, 5, -10);
 			var set = new GameObject("Tiles", typeof(TileSet)).GetComponent<TileSet>();
@@ -41,7 +41,9 @@ namespace Game.Tests.Core
 			Host.Step(0.02f);
 			Assert.True(grass == null);
 			Assert.Equal("Rock(Clone)", plane.GetTile(3, 2).name);
-			short[] save = plane.GetSaveInfo();
+			string path = System.IO.Path.Combine(dir, "plane.json");
+			editor.SaveToFile(path);
+			short[] save = Serializer.Deserialize<short[]>(FileIO.ReadAllText(path));
 			Assert.Equal(102, save.Length);
 			Assert.Equal(new short[] { 10, 10 }, new[] { save[0], save[1] });
 			Assert.Equal(1, save[2 + 2 * 10 + 3]);

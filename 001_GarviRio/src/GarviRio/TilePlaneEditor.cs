@@ -87,6 +87,7 @@ namespace GarviRio {
         public void SaveToFile( string fileName )
         {
             short[] saveData = currentTilePlane.GetSaveInfo();
+            FileIO.WriteAllText(fileName, Serializer.Serialize(saveData));
         }
     }
 }
