@@ -21,6 +21,8 @@ namespace Game.Tests.Framework
 		{
 			TestHost.Reset();
 			Box("Floor", new Vector3(0, -0.5f, 0), new Vector3(40, 1, 1));
+			// its underside 1.55 above the floor: a jump's head (height 1) meets it at 0.55
+			Box("Ceiling", new Vector3(0, 2.05f, 0), new Vector3(40, 1, 1));
 			var hero = new GameObject("Hero").AddComponent<Character>();
 			hero.groundCastLayers = -1;
 			hero.enableStateLogging = true;
@@ -38,6 +40,24 @@ namespace Game.Tests.Framework
 			Assert.Equal("BeginJump", Host.Log.Last());
 			Host.Step(0.02f);
 			Assert.True(hero.transform.position.y > 0);
+			float top = 0;
+			for (int i = 0; i < 10; i++)
+			{
+				Host.Step(0.02f);
+				top = Mathf.Max(top, hero.transform.position.y);
+			}
+			Assert.Equal("Fall", Host.Log.Last());
+			Assert.InRange(top, 0.5f, 0.551f);
+
+			// with no ground under it, a character falls
+			hero.enableStateLogging = false;
+			var faller = new GameObject("Faller").AddComponent<Character>();
+			faller.transform.position = new Vector3(100, 5, 0);
+			faller.groundCastLayers = -1;
+			faller.enableStateLogging = true;
+			Host.Step(3, 0.02f);
+			Assert.Equal("Fall", Host.Log.Last());
+			Assert.True(faller.transform.position.y < 5);
 		}
 
 		[Fact]

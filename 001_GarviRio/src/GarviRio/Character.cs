@@ -64,14 +64,14 @@ namespace GarviRio {
         protected void Start() {
             _characterAnimation = new CharacterAnimation(animationName);
             _movementDirection = Vector3.right;
+            UpdateFacingDirectionToMovement();
             InitialiseStateMachine();
         }
 
         protected void Update() {
             UpdateGroundRay();
             UpdateStateMachine(Time.deltaTime);
-            // _facingDirection must be non-zero here; Start never sets it, so the first Stand
-            // frame assigns a zero vector until a state calls UpdateFacingDirection.
+            // _facingDirection must be non-zero here; Start faces the initial movement direction.
             transform.forward = _facingDirection;  // Update the sprite rotation
             _characterAnimation.Update(Time.deltaTime);
         }
@@ -1129,9 +1129,9 @@ namespace GarviRio {
             _isOnGround = false;
 
             RaycastHit hitInfo;
-            // On a miss _groundHeight keeps its last value, so _isOnGround below reflects the
-            // previous hit rather than falling to false; BeginJump relies on writing 0 into it
-            // directly.
+            // On a miss the ground is at least the ray's length below, so _isOnGround below falls
+            // to false.
+            _groundHeight = 8.0f - height;
             if (UnityEngine.Physics.Raycast(ray, out hitInfo, 8.0f, (int)groundCastLayers)) {
                 // The ray starts one height above the feet, so subtracting height gives the
                 // feet-to-ground gap: e.g. height 1, hit distance 1.15 gives 0.15 (grounded),
@@ -1142,9 +1142,9 @@ namespace GarviRio {
                 // _isOnSlope false.
                 _isOnSlope = hitInfo.normal.y < 0.7071f; // if steeper than 45 degrees, the normal's y will be below 0.7071
                 // The normal crossed with world forward gives a vector lying along the surface in
-                // the X/Y plane; which way it points depends on which side the normal leans, so
-                // sliding always follows the downhill side only for this axis convention.
+                // the X/Y plane; it is turned to point downhill whichever side the normal leans.
                 _slopeDirection = Vector3.Cross(hitInfo.normal, Vector3.forward);
+                if (_slopeDirection.y > 0.0f) _slopeDirection = -_slopeDirection;
             }
 
             // test against tollerance and not mathematically perfect 0.0 collision:
@@ -1157,9 +1157,9 @@ namespace GarviRio {
             Vector3 velocity = GetVelocityHorizontal();
             rayOrigin.y += height * 0.5f;
 
-            // With zero horizontal velocity the direction normalizes to zero; the raycast then
-            // does not report a hit, so a standing character never detects a wall here.
-            Ray ray = new Ray(rayOrigin, velocity.normalized);
+            // With zero horizontal velocity (standing, or sliding down a wall) the ray is cast along
+            // the facing direction instead.
+            Ray ray = new Ray(rayOrigin, velocity.sqrMagnitude > 0.0f ? velocity.normalized : _facingDirection);
 
             // we don't want to be pushing on anything was have to lose focus on that flag as well or we'll be in a different state:
             _pushableObject = null;
@@ -1270,7 +1270,7 @@ namespace GarviRio {
                     // distance is negative when the head overlaps the ceiling, so this moves the
                     // character down by the overlap; the vertical speed is zeroed so the jump
                     // ends.
-                    transform.position -= (Vector3.up * distance);
+                    transform.position += (Vector3.up * distance);
 
                     _velocity.y = 0.0f;
 
