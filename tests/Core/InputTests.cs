@@ -38,6 +38,7 @@ namespace Game.Tests.Core
 			Host.Step(0.1f);
 			Assert.Equal(40f, InputManager.GetPinchDelta(), 3);
 			Assert.Equal(0, InputManager.touchCount);
+			Assert.Empty(InputManager.GetAllTouches());
 			Assert.False(InputManager.IsHeldWithin(rect));
 		}
 

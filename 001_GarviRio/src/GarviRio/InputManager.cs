@@ -176,7 +176,7 @@ namespace GarviRio
 			}
 			else
 			{
-				return new Touch[] {simulatedTouch};
+				return touchCount > 0 ? new Touch[] {simulatedTouch} : new Touch[0];
 			}
 		}
 
