@@ -22,8 +22,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Camera current { get { return main; } }
-
 		public Vector3 WorldToScreenPoint(Vector3 p)
 		{
 			Vector3 cam = transform.position;

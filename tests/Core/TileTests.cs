@@ -73,6 +73,38 @@ namespace Game.Tests.Core
 		}
 
 		[Fact]
+		public void CellsFollowThePlaneAndItsUnitSizeSurviveACopyAndFollowANewShape()
+		{
+			TestHost.Reset();
+			var set = new GameObject("Tiles", typeof(TileSet)).GetComponent<TileSet>();
+			set.tileObjects = new List<GameObject> { new GameObject("Grass") };
+			var plane = new GameObject("Plane", typeof(TilePlane)).GetComponent<TilePlane>();
+			plane.unitSize = 2;
+			var editor = new GameObject("Editor", typeof(TilePlaneEditor)).GetComponent<TilePlaneEditor>();
+			editor.currentTilePlane = plane;
+			editor.currentTileSet = set;
+			Host.Step(0.02f);
+			// x 5.5 is in the second half of cell 2; 3.3 down the plane's depth (-z) is in cell 1
+			int x, y;
+			TestHost.Near(new Vector3(5, 0, -3), plane.GetGridCellForPosition(new Vector3(5.5f, 0, -3.3f), out x, out y));
+			Assert.Equal(new[] { 2, 1 }, new[] { x, y });
+			Assert.True(editor.ProcessSceneRay(new Ray(new Vector3(5.5f, 1, -3.3f), Vector3.down), true, false));
+			TestHost.Near(new Vector3(5, 0, -3), plane.GetTile(2, 1).transform.position);
+
+			// a copy, as a scene reload or entering play mode makes, keeps its tiles
+			var copy = ((GameObject)Object.Instantiate(plane.gameObject)).GetComponent<TilePlane>();
+			Host.Step(0.02f);
+			Assert.Same(copy.transform, copy.GetTile(2, 1).transform.parent);
+
+			// as many cells in another shape
+			plane.widthInUnits = 5;
+			plane.heightInUnits = 20;
+			Host.Step(0.02f);
+			Assert.Null(plane.GetTile(4, 19));
+			Assert.Null(plane.GetTile(2, 2));
+		}
+
+		[Fact]
 		public void ImmediateGizmosKeepsOneManagerAndDropsShapesWhenTheirTimeIsUp()
 		{
 			TestHost.Reset();

@@ -18,15 +18,18 @@ namespace GarviRio {
 
         public Material gridMaterial = null;
 
+        // One-dimensional, as Unity serializes no other arrays: cell (x, y) is at x + y * width.
         [SerializeField]
-        private GameObject[,] _tileArray = null;
-        public short[,] _tileIndexArray = null;
+        private GameObject[] _tileArray = null;
+        public short[] _tileIndexArray = null;
+        [SerializeField]
+        private int _arrayWidth = 0;
 
         private void Update()
         {
             // Resizing allocates new, empty arrays and drops references to tiles already placed;
             // those objects stay as children.
-            if (_tileArray == null || _tileIndexArray == null || (widthInUnits * heightInUnits) != _tileArray.Length)
+            if (_tileArray == null || _tileIndexArray == null || _arrayWidth != widthInUnits || (widthInUnits * heightInUnits) != _tileArray.Length)
             {
                 UpdateArraySize(widthInUnits, heightInUnits);
             }
@@ -55,34 +58,35 @@ namespace GarviRio {
 
         public Vector3 GetGridCellForPosition( Vector3 position, out int tileX, out int tileY )
         {
-            Vector3 localSpacePos = position - transform.position;
+            Vector3 localSpacePos = transform.InverseTransformPoint( position );
 
             tileX = -1;
             tileY = -1;
-            // Negative offsets and cells past the grid size give -1. Callers must check for this
-            // before indexing.
+            // Cells run along local x and down local -z, as SetTile lays the tiles out. Negative
+            // offsets and cells past the grid size give -1. Callers must check for this before
+            // indexing.
             if ( localSpacePos.x >= 0.0f )
-                tileX = Mathf.RoundToInt( localSpacePos.x / unitSize );
+                tileX = Mathf.FloorToInt( localSpacePos.x / unitSize );
 
-            if (localSpacePos.y >= 0.0f)
-                tileY = Mathf.RoundToInt(localSpacePos.y / unitSize);
+            if (localSpacePos.z <= 0.0f)
+                tileY = Mathf.FloorToInt(-localSpacePos.z / unitSize);
 
 			if ( tileX >= widthInUnits ) tileX = -1;
 			if ( tileY >= heightInUnits ) tileY = -1;
 
-            Vector3 position2 = transform.TransformPoint( new Vector3( tileX, tileY, unitSize / 2.0f ) );
+            Vector3 position2 = transform.TransformPoint( new Vector3( tileX * unitSize + ( unitSize / 2.0f ), 0.0f, -tileY * unitSize - ( unitSize / 2.0f ) ) );
 
             return position2;
         }
 
         public GameObject GetTile(int tileX, int tileY)
         {
-            return _tileArray[tileX, tileY];
+            return _tileArray[tileX + tileY * widthInUnits];
         }
 
         public short GetTileIndex(int tileX, int tileY)
         {
-            return _tileIndexArray[tileX, tileY];
+            return _tileIndexArray[tileX + tileY * widthInUnits];
         }
 
         public void SetTile(int tileX, int tileY, short tileIndex, GameObject newTile)
@@ -99,11 +103,11 @@ namespace GarviRio {
                 newTile.transform.parent = transform;
 
                 // move into centre of plane
-                newTile.transform.localPosition = new Vector3( tileX + ( unitSize / 2.0f ), 0.0f, -tileY - ( unitSize / 2.0f ) );
+                newTile.transform.localPosition = new Vector3( tileX * unitSize + ( unitSize / 2.0f ), 0.0f, -tileY * unitSize - ( unitSize / 2.0f ) );
             }
 
-            _tileArray[tileX, tileY] = newTile;
-            _tileIndexArray[tileX, tileY] = tileIndex;
+            _tileArray[tileX + tileY * widthInUnits] = newTile;
+            _tileIndexArray[tileX + tileY * widthInUnits] = tileIndex;
         }
 
         private void DrawGridMeshes()
@@ -128,8 +132,9 @@ namespace GarviRio {
 
         private void UpdateArraySize( int xSize, int ySize )
         {
-            _tileArray = new GameObject[xSize, ySize];
-            _tileIndexArray = new short[xSize, ySize];
+            _arrayWidth = xSize;
+            _tileArray = new GameObject[xSize * ySize];
+            _tileIndexArray = new short[xSize * ySize];
         }
 
         [ContextMenu("Erase all children")]
@@ -139,14 +144,14 @@ namespace GarviRio {
             {
                 for (int x = 0; x < widthInUnits; ++x)
                 {
-                    GameObject tile = _tileArray[x, y];
+                    GameObject tile = _tileArray[x + y * widthInUnits];
 
                     if (tile != null)
                     {
                         DestroyImmediate(tile);
 
-                        _tileArray[x, y] = null;
-                        _tileIndexArray[x, y] = 0;
+                        _tileArray[x + y * widthInUnits] = null;
+                        _tileIndexArray[x + y * widthInUnits] = 0;
                     }
                 }            
             }
@@ -185,7 +190,7 @@ namespace GarviRio {
             {
                 for (int x = 0; x < widthInUnits; ++x)
                 {
-                    saveData[i] = _tileIndexArray[x, y];
+                    saveData[i] = _tileIndexArray[x + y * widthInUnits];
                     ++i;
                 }
             }

@@ -16,9 +16,9 @@ namespace GarviRio {
 
             if (currentTilePlane != null)
             {
-                // Camera.current is set only while a camera is rendering, so outside that this is
-                // often null and the ray step is skipped.
-                Camera renderer = Camera.current;
+                // Camera.current is set only while a camera is rendering, so the ray comes from the
+                // main camera.
+                Camera renderer = Camera.main;
                 if (renderer != null)
                 {
                     Ray cameraRay = renderer.ScreenPointToRay(Input.mousePosition);
