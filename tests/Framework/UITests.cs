@@ -220,6 +220,15 @@ namespace Game.Tests.Framework
 			Host.Step(0.1f);
 			Assert.Equal("42", coins.TextValue);
 			Assert.Equal("42", Shown(coins));
+
+			// a leading text's space takes no sprite
+			var lives = Add<UINumericDisplay>("Lives", coins.transform);
+			lives.leadingText = "x ";
+			lives.InitUI();
+			lives.Value = 12;
+			Host.Step(0.1f);
+			Assert.Equal("x 12", lives.TextValue);
+			Assert.Equal("x12", Shown(lives));
 		}
 
 		[Fact]

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using GarviRio.Sprite;
 using GarviRio.Font;
 
@@ -71,9 +72,8 @@ namespace GarviRio.UI
 
             string valStr = leadingText + string.Format("{0}", displayedValue );
 
-			// The padding string limits text to 20 characters; a longer leading text plus number
-			// throws here.
-			displayedText = "00000000000000000000".Substring(0, valStr.Length);
+			// Every character but a space is first built as '0'; spaces get no sprite.
+			displayedText = Regex.Replace(valStr, "[^ ]", "0");
 
 			//first time is used to create the number string
 			CreateChildSprites(displayedText);
@@ -175,7 +175,7 @@ namespace GarviRio.UI
             {
                 // A change in length rebuilds all sprites as zeros, so the loop below then
                 // replaces each differing digit.
-                displayedText = "00000000000000000000".Substring(0, valStr.Length);
+                displayedText = Regex.Replace(valStr, "[^ ]", "0");
 
 
                 //regenerate letter sprites
@@ -186,11 +186,14 @@ namespace GarviRio.UI
 
             for (int i = 0; i < valStr.Length; ++i)
             {
-                // Matching characters keep their sprite; only the index advances, which works
-                // because spaces never get sprites.
+                // Matching characters keep their sprite and only the index advances; spaces never
+                // get sprites, so they don't advance it.
                 if (valStr[i] == displayedText[i])
                 {
-                    ++foundSpriteCount;
+                    if (valStr[i] != ' ')
+                    {
+                        ++foundSpriteCount;
+                    }
                     continue;
                 }
 
@@ -200,11 +203,12 @@ namespace GarviRio.UI
                 }
                 else
                 {
-                    // Characters missing from the font keep their old sprite, and the sprite index
-                    // does not advance, so later glyphs can shift onto earlier sprites.
+                    // Characters missing from the font keep their old sprite; the sprite index still
+                    // advances past it.
                     Font.Font.Character chr = font.GetCharacter(valStr[i]);
                     if (chr == null || chr.sprite == null)
                     {
+                        ++foundSpriteCount;
                         continue;
                     }
 
