@@ -146,8 +146,8 @@ public class PerlinNoiseModifier : LevelModifier
 
 	public void ApplySplineModification(Spline spline, SplineLandscape landscape)
 	{
-		// Fewer than two nodes means nothing to interpolate.
-		if (spline.nodes == null || spline.nodes.Count < 2)
+		// No spline (no passes) or fewer than two nodes means nothing to interpolate.
+		if (spline == null || spline.nodes == null || spline.nodes.Count < 2)
 		{
 			return;
 		}

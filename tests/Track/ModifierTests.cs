@@ -73,6 +73,8 @@ namespace Game.Tests.Track
 			SplineLandscape l = Seeded(Type.PerlinNoise, m => ((PerlinNoiseModifier)m).passes.Add(new PerlinNoiseModifier.PerlinPass(-5, 5, 30)));
 			Assert.Contains(l.nodes, n => n.pos.y != 0);
 			Assert.NotEqual(new Vector2(3, 0), l.nodes[5].outTangent);
+			// with no passes (its default) the track stays flat
+			Assert.All(Run(Type.PerlinNoise, 7).nodes, n => Assert.Equal(0, n.pos.y));
 		}
 
 		[Fact]
