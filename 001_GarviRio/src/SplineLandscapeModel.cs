@@ -205,10 +205,9 @@ public class SplineLandscapeModel
 						}
 					}
 					
-					// The stored rotation is used as the raw w component of a quaternion, not as
-					// an angle.
+					// The stored rotation is an angle in degrees about z.
 					if (placed.rotation != 0)
-						itemInstance.transform.localRotation = new Quaternion(0, 0, 1, (float)placed.rotation);
+						itemInstance.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, (float)placed.rotation));
 				}
 			}
 			// Item is a sprite-on-a-mesh

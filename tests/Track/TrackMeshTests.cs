@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using FarseerPhysics.Collision.Shapes;
 using FarseerPhysics.Dynamics;
 using UnityEngine;
@@ -45,8 +46,14 @@ namespace Game.Tests.Track
 		{
 			SplineLandscape l = Track();
 			var target = new GameObject("Items");
+			// a prefab item, turned by its stored rotation (degrees about z)
+			var crate = new LandscapeItem { typeName = "crate", prefabname = "crate", z = -1 };
+			typeof(LandscapeItem).GetField("_prefab", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(crate, new GameObject("Crate"));
+			l.Environment.items.Add(crate);
+			l.nodes[1].items.Add(new LandscapeItemPlaced(new Vector2(1.2f, 0), crate) { rotation = 90 });
 			Mesh behind = SplineLandscapeModel.GenerateItems(0, 2, l, false, true, target);
 			Mesh front = SplineLandscapeModel.GenerateItems(0, 2, l, false, false, target);
+			TestHost.Near(new Vector3(-1, 0, 0), target.transform.FindChild("Crate(Clone)").up);
 			// tree: ground (5, 0) - centre (0, -4) + height -0.5, half size (2, 4), z 1
 			Assert.Equal(new[] { new Vector3(3, -0.5f, 1), new Vector3(7, -0.5f, 1), new Vector3(7, 7.5f, 1), new Vector3(3, 7.5f, 1) }, behind.vertices);
 			Assert.Equal(new[] { 0, 2, 1, 2, 0, 3 }, behind.triangles);
