@@ -63,6 +63,7 @@ namespace Game.Tests.Core
 			TestHost.Near(new Vector3(6, 0, 8), ball.Velocity);
 			Host.Step(0.02f);
 			TestHost.Near(new Vector3(5.7f, 0, 7.6f), ball.Velocity);
+			TestHost.Near(new Vector3(0.114f, 0, 0.152f), ball.transform.position);
 			ball.isStatic = true;
 			Host.Step(0.02f);
 			ball.isStatic = false;
@@ -89,7 +90,8 @@ namespace Game.Tests.Core
 			ball.shape = PhysicsObject.Shape.Box;
 			box.transform.position = new Vector3(0.9f, 0, 0.9f);
 			Assert.True(PhysicsObject.TestOverlap(ball, box, out normal));
-			TestHost.Near(new Vector3(0.7071f, 0, 0.7071f), normal);
+			// like circle against box, the normal points from B towards A
+			TestHost.Near(new Vector3(-0.7071f, 0, -0.7071f), normal);
 			box.transform.position = new Vector3(1.1f, 0, 0);
 			Assert.False(PhysicsObject.TestOverlap(ball, box));
 		}

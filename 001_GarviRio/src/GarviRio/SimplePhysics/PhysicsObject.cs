@@ -23,7 +23,7 @@ namespace GarviRio.SimplePhysics {
 			Vector3 orgPos = transform.position;
 			_velocity *= friction;
 			ClampVelocity(terminalVelocity);
-			transform.position = orgPos;
+			transform.position = orgPos + _velocity * Time.fixedDeltaTime;
 		}
 
 		public void OnDrawGizmos() {
@@ -115,7 +115,7 @@ namespace GarviRio.SimplePhysics {
 				    pos0.z > pos1.z - (objB.size.z * 0.5f) - pzmax && pos0.z < pos1.z + (objB.size.z * 0.5f) + pzmax) {
 				    // inside
 
-    				collisionNormal = (pos1 - pos0).normalized;
+    				collisionNormal = (pos0 - pos1).normalized;
 					return true;
 						
 				}
