@@ -51,6 +51,7 @@ namespace Game.Tests.Framework
 			{
 				Host.Step(0.5f);
 				widths.Add(go.GetComponent<WorldSprite>().size.x);
+				if (i == 0) Assert.NotNull(go.GetComponent<MeshFilter>());
 			}
 			Assert.Equal(new float[] { 1, 1, 2, 2, 3, 3, 3, 3, 3, 3 }, widths);
 		}

@@ -151,7 +151,8 @@ public class WorldSprite : MonoBehaviour {
 		this.speed = speed;
 		this.looping = looping;
 		timer = 0;
-		frameIndex = 0;
+		// No frame is shown yet, so the first update loads frame 00.
+		frameIndex = -1;
 		playing = true;
 	}
 	
