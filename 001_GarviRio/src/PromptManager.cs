@@ -79,11 +79,11 @@ public class PromptManager : MonoBehaviour
         
         if(p.GetComponent<WorldSprite>())
         {
-            // Destroy takes effect at the end of the frame, so a ShowPrompt in the same frame can
-            // still find the old WorldSprite.
-            Destroy(p.GetComponent<WorldSprite>());
-            Destroy(p.GetComponent<MeshFilter>());
-            Destroy(p.GetComponent<MeshRenderer>());
+            // Removed at once, so a ShowPrompt in the same frame builds a new WorldSprite instead
+            // of reusing one about to be destroyed.
+            DestroyImmediate(p.GetComponent<WorldSprite>());
+            DestroyImmediate(p.GetComponent<MeshFilter>());
+            DestroyImmediate(p.GetComponent<MeshRenderer>());
         }
     }
     

@@ -93,6 +93,13 @@ namespace Game.Tests.Framework
 			Assert.False(jump.visible);
 			Assert.True(jump.GetComponent<WorldSprite>() == null);
 
+			// hidden and shown again within one frame, it still shows
+			prompts.ShowPrompt("Jump");
+			prompts.HidePrompt("Jump");
+			prompts.ShowPrompt("Jump");
+			Host.Step(0.5f);
+			Assert.True(jump.visible && jump.GetComponent<WorldSprite>() != null && jump.GetComponent<MeshRenderer>() != null);
+
 			prompts.ShowPrompt("Missing");
 			Assert.Contains("Prompt Missing not found!", Host.Log);
 		}
