@@ -49,6 +49,7 @@ public static class MeshGizmos {
 		if (texture == null) return;
 		UnityEngine.Mesh circle = new UnityEngine.Mesh();
 		UnityEngine.Material material = new UnityEngine.Material(UnityEngine.Shader.Find("Transparent/Diffuse"));
+		KeepForThisFrame(circle, material);
 		material.mainTexture = texture;
 		circle.Clear();
 		float textureScaling = 0f;
@@ -95,6 +96,7 @@ public static class MeshGizmos {
 		UnityEngine.Color color0 = UnityEngine.Color.white;
 		UnityEngine.Mesh quad = new UnityEngine.Mesh();
 		UnityEngine.Material material = new UnityEngine.Material(UnityEngine.Shader.Find("Transparent/Diffuse"));
+		KeepForThisFrame(quad, material);
 		material.mainTexture = texture;
 		float halfWidth = width / 2f;
 		float halfHeight = height / 2f;
@@ -120,5 +122,20 @@ public static class MeshGizmos {
 	}
 
 	private static System.Collections.Generic.Dictionary<string, UnityEngine.Texture2D> _textures = new System.Collections.Generic.Dictionary<string, UnityEngine.Texture2D>();
+
+	// Graphics.DrawMesh renders a mesh and material later in the frame, so each one is destroyed at
+	// the first draw of a later frame.
+	private static System.Collections.Generic.List<UnityEngine.Object> _drawn = new System.Collections.Generic.List<UnityEngine.Object>();
+	private static int _drawnFrame = -1;
+
+	private static void KeepForThisFrame(UnityEngine.Mesh mesh, UnityEngine.Material material) {
+		if (_drawnFrame != UnityEngine.Time.frameCount) {
+			foreach (UnityEngine.Object drawn in _drawn) UnityEngine.Object.DestroyImmediate(drawn);
+			_drawn.Clear();
+			_drawnFrame = UnityEngine.Time.frameCount;
+		}
+		_drawn.Add(mesh);
+		_drawn.Add(material);
+	}
 
 }
