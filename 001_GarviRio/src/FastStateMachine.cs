@@ -107,12 +107,13 @@ public class FastStateMachine {
 		}
 		
 		//Then change the state to the new state that you pass to the function
+		// currentState is replaced before Enter runs, so an entry callback that changes state
+		// again exits this one and its change stands. Changing to the same state runs Exit and
+		// then Enter; null leaves no state.
+		currentState = newState;
 		if(newState != null)
 		{
-			// Enter runs before currentState is replaced, so inside an entry callback CurrentState
-			// still returns the old state. Changing to the same state runs Exit and then Enter.
 			newState.Enter();
-			currentState = newState;
 		}
 	}
 }

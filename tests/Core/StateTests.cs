@@ -51,6 +51,13 @@ namespace Game.Tests.Core
 			fsm.Finalise();
 			Assert.Equal(new[] { "in idle", "idle 0.5", "idle 0.25", "out idle", "in run", "out run", "in idle", "out idle" }, log);
 			Assert.Equal(0f, new FastStateMachine(null).CurrentStateTime);
+
+			// an entry that changes state straight on leaves the machine in the state it moved to
+			log.Clear();
+			var hop = new FastStateMachine.State(() => { log.Add("in hop"); fsm.ChangeState(run); }, null, () => log.Add("out hop"));
+			fsm.ChangeState(hop);
+			Assert.Same(run, fsm.CurrentState);
+			Assert.Equal(new[] { "out idle", "in hop", "out hop", "in run" }, log);
 		}
 	}
 }

@@ -47,8 +47,8 @@ namespace GarviRio
 			{
 				Debug.Log("[StateMachine] " + owner.name + ": " + currentState + " -> " + newState);
 			}
-			machine.ChangeState(GetState(newState));
 			currentState = newState;
+			machine.ChangeState(GetState(newState));
 		}
 
 		public void Finalise()
