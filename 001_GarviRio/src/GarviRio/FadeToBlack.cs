@@ -99,6 +99,11 @@ namespace GarviRio
             this.state = startState;
         }
 
+        private void OnDestroy()
+        {
+            Destroy( overlayTexture );
+        }
+
         private void Update()
         {
             if( state == FadeState.FadingOut ) {

@@ -108,9 +108,9 @@ public class UIToggle : UIElement
         if (_pressed)
         {
             _pressed = false;
-            // toggleState has not flipped yet, since ProcessPress runs after activation; the sound
-            // therefore follows the state before the press.
-            if (toggleState &&
+            // toggleState has not flipped yet, since ProcessPress runs after activation, so a
+            // toggle that is off now turns on.
+            if (!toggleState &&
                 SoundManager.Instance != null)
             {
                 if (onToggleOnSound != null &&
