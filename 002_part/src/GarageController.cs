@@ -90,9 +90,9 @@ public class GarageController : UIController
             string newmessage = button.onPressedMessage;
             string value = button.gameDatabaseValue;
             string key = button.gameDatabaseKey;
-            // This is read before the switch for every button, so categoryItems must already be
-            // filled and currentItemIndex must be in range even for buttons that don't use it.
-            VehicleParts.Part selectedPart = categoryItems[currentItemIndex];
+            // This is read before the switch for every button; with no current item (an empty or
+            // failed category list) it is null, and buttons that don't use it still work.
+            VehicleParts.Part selectedPart = categoryItems == null ? null : categoryItems.ElementAtOrDefault(currentItemIndex);
 
             switch (button.onPressedMessage)
             {
@@ -188,8 +188,7 @@ public class GarageController : UIController
         // The item index is restored before the lists are built, so the selector opens on that
         // item.
         currentItemIndex = lastShownItemIndex[currentCategoryIndex];
-        // This handler is added on every show and never removed in OnHide. Each extra show adds
-        // one more subscription.
+        // This handler is added on every show and removed in OnHide.
         upgradeItemSelector.OnNewItemGenerated += new UIListSelector.ListSelectorHandler(upgradeItemSelector_OnNewItemGenerated);
         CreateCategoryButtons();
         CreateCategoryOptions();
@@ -214,6 +213,7 @@ public class GarageController : UIController
     protected override void OnHide()
     {
         UISystem.Instance.ModalListner = null;
+        upgradeItemSelector.OnNewItemGenerated -= upgradeItemSelector_OnNewItemGenerated;
         base.OnHide();
     }
 
@@ -314,8 +314,8 @@ public class GarageController : UIController
             database.SetValue(lastShownCategoryIndexKey, currentCategoryIndex);
             currentItemIndex = lastShownItemIndex[currentCategoryIndex];
             string vehicleName = database.GetValue<string>("SelectedVehicle");
-            // If no vehicle matches SelectedVehicle, setup is null, and the catch below only logs
-            // the error.
+            // If no vehicle matches SelectedVehicle, setup is null, and the catch below clears the
+            // list and logs the error.
             VehicleParts.VehicleSetup setup = VehicleParts.Instance.vehicles.Where(v => 
             {
                 return v.name == vehicleName;
@@ -362,6 +362,8 @@ public class GarageController : UIController
         }
         catch (System.Exception ex)
         {
+            // No list stands for this category, so nothing is applied under its keys.
+            categoryItems = null;
             Debug.LogException(ex);
         }
     }

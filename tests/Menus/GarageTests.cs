@@ -1,3 +1,4 @@
+using System.Linq;
 using GarviRio;
 using GarviRio.UI;
 using UnityEngine;
@@ -125,6 +126,22 @@ namespace Game.Tests.Menus
 			Menu.Tap("GarageBack");
 			Menu.Step(2);
 			Assert.Equal("MainMenu", Menu.Shown);
+		}
+
+		[Fact]
+		public void AnEmptyCategoryLeavesTheOthersReachableAndAFailedListAppliesNothing()
+		{
+			OpenGarage(1000);
+			VehicleParts.Instance.vehicles.First(v => v.name == "JumboRC").availablePanelKits.Clear();
+			Menu.Tap("Panel Kit");
+			Menu.Tap("Wheels");
+			Assert.Equal("Street ", Item);
+
+			// no vehicle of that name: the engine list fails, and the wheel still shown stores nothing
+			GameDatabase.Instance.SetValue("SelectedVehicle", "Nothing");
+			Menu.Tap("Engine");
+			Menu.Tap("Street");
+			Assert.Null(GameDatabase.Instance.GetValue<string>("NothingEngine"));
 		}
 
 		[Fact]
