@@ -59,12 +59,12 @@ public class LevelMenuController : UIController
 			{
 				Debug.Log("Loading level header info: \"" + level.name + "\"");
 				
-				// This can be null when parsing fails. The later cost and tier lookups on a null
-				// entry would throw.
+				// This is null when parsing fails; such a level is left out.
 				LevelDefinition<string> levelDef = LoadLevelHeader(level as TextAsset);
 				
 				// Add throws if two assets share a name.
-				levelDefs.Add(level.name, levelDef);
+				if (levelDef != null)
+					levelDefs.Add(level.name, levelDef);
 			}
 		}
     }

@@ -55,8 +55,9 @@ public class RacingLevelMenu : UIController
 
 	/// <summary>
 	/// Builds the level list only once per run. In the editor it parses every level asset and sorts
-	/// by tier and then sort; on device it reads the prebuilt LevelHeaders resource. Levels with a
-	/// negative sort are then dropped, so sort must be 0 or more for a level to appear.
+	/// by tier and then sort; on device it reads the prebuilt LevelHeaders resource (no levels if it
+	/// is missing or broken). Levels with a negative sort are then dropped, so sort must be 0 or
+	/// more for a level to appear.
 	/// </summary>
 	public static void LoadLevelDefs()
 	{
@@ -74,7 +75,8 @@ public class RacingLevelMenu : UIController
 
 					LevelDefinition<string> lDef = LoadLevelHeader(defFile as TextAsset, defFile.name);
 
-					levelDefs.Add(lDef);
+					if (lDef != null)
+						levelDefs.Add(lDef);
 				}
 				
 				levelDefs = levelDefs.OrderBy(l => l.tier).ThenBy(l => l.sort).ToList();
@@ -83,7 +85,7 @@ public class RacingLevelMenu : UIController
 			}
 			else
 			{
-				levelDefs = LoadLevelHeadersFromResource(levelHeadersFileName);
+				levelDefs = LoadLevelHeadersFromResource(levelHeadersFileName) ?? new List<LevelDefinition<string>>();
 			}
 
 			// get out anything that doesn't belong in the resulting list
@@ -94,7 +96,7 @@ public class RacingLevelMenu : UIController
 
 	/// <summary>
 	/// Keeps only the header fields and stores the asset name as the level id. Returns null on a
-	/// parse failure, and that null is added to the list.
+	/// parse failure, and that level is left out of the list.
 	/// </summary>
 	protected static LevelDefinition<string> LoadLevelHeader(TextAsset textAsset, string levelName)
 	{

@@ -77,6 +77,8 @@ namespace Game.Tests.Menus
 			Directory.CreateDirectory(dataPath + "/Resources/Levels");
 			foreach (string level in Directory.GetFiles(TestHost.Root + "/Assets/Resources/Levels"))
 				File.Copy(level, dataPath + "/Resources/Levels/" + Path.GetFileName(level));
+			// a level that fails to parse is left out
+			File.WriteAllText(dataPath + "/Resources/Levels/Broken.txt", "{");
 			Host.DataPath = dataPath;
 			Host.IsEditor = true;
 			RacingLevelMenu.LoadLevelDefs();
@@ -88,6 +90,16 @@ namespace Game.Tests.Menus
 			RacingLevelMenu.LoadLevelDefs();
 			Assert.Equal(editor, RacingLevelMenu.LevelDefs.Select(l => l.level + l.name + l.tier + l.cost).ToArray());
 			Assert.Equal(7, editor.Length);
+			LevelMenuController.levelDefs = null;
+			LevelMenuController.LoadLevelDefs();
+			Assert.Equal(4, LevelMenuController.levelDefs.Max(l => l.Value.tier));
+			LevelMenuController.levelDefs = null;
+
+			// on a device without the headers there are no levels to list
+			File.Delete(dataPath + "/Resources/LevelHeaders.txt");
+			TestHost.Forget(typeof(RacingLevelMenu), "levelDefs", null);
+			RacingLevelMenu.LoadLevelDefs();
+			Assert.Empty(RacingLevelMenu.LevelDefs);
 		}
 
 		[Fact]
