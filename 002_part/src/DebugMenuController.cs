@@ -46,14 +46,16 @@ public class DebugMenuController : UIController {
                     Application.LoadLevel(0);
                     return;
                 case "explode":
-                    // Takes the first VehicleSpawner found; with none in the scene, spawner is
-                    // null and the next line throws.
+                    // Takes the first VehicleSpawner found; with none in the scene, nothing
+                    // happens.
                     VehicleSpawner spawner = FindObjectOfType(typeof(VehicleSpawner)) as VehicleSpawner;
-                    spawner.Vehicle.CreateEngineExplosionEffect();
+                    if (spawner != null)
+                        spawner.Vehicle.CreateEngineExplosionEffect();
                     return;
                 case "fire":
                     VehicleSpawner spawner2 = FindObjectOfType(typeof(VehicleSpawner)) as VehicleSpawner;
-                    spawner2.Vehicle.BeginEngineFireEffect();
+                    if (spawner2 != null)
+                        spawner2.Vehicle.BeginEngineFireEffect();
                     return;
                 case "testlaunchmarket":
                     UISystem.Instance.NavigateTo("RequestRatingDialog");

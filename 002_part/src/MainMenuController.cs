@@ -81,8 +81,7 @@ public class MainMenuController : UIController
 			
 			if (onPressedMessage == "ApplicationQuit")
 			{
-				// The quit waits for the fade-out to finish. The handler is added on every press
-				// and never removed.
+				// The quit waits for the fade-out to finish; the handler removes itself when it runs.
 				FadeToBlack.Instance.OnOut += Instance_OnOutQuit;
 				FadeToBlack.Instance.FadeOut();
 				
@@ -134,6 +133,7 @@ public class MainMenuController : UIController
 
 	private void Instance_OnOutQuit(object sender, EventArgs e)
 	{
+		FadeToBlack.Instance.OnOut -= Instance_OnOutQuit;
 		Application.Quit();
 		// Application.Quit does nothing in the editor, so the screen fades back in there.
 		if (Application.isEditor)
