@@ -208,8 +208,12 @@ public class DataLogger : MonoBehaviour {
 		}
 		
 		
-		frameRateSum = frameRateSum / frameRate.Count;
-		totalVariance = totalVariance / frameRate.Count;
+		// With no samples both averages stay 0.
+		if(frameRate.Count > 0)
+		{
+			frameRateSum = frameRateSum / frameRate.Count;
+			totalVariance = totalVariance / frameRate.Count;
+		}
 		
 		dataToStore += "\nAverageFrameRate," + Mathf.RoundToInt(frameRateSum);
 		dataToStore += "\nAverageVariance," + Mathf.RoundToInt(totalVariance);

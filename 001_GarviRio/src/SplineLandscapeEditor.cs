@@ -400,10 +400,11 @@ public class SplineLandscapeEditor : UIController
 				Level.Instance.StartEditing();
 	
 			}
-			catch
+			catch (System.Exception ex)
 			{
-				// On any failure the flag is cleared and the state stays CreateLevel, so the user
-				// can choose again. The exception itself is not reported.
+				// On any failure the exception is logged, the flag is cleared and the state stays
+				// CreateLevel, so the user can choose again.
+				Debug.LogException(ex);
 				_levelOptionsChosen = false;
 			}
 		}

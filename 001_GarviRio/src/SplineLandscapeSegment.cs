@@ -119,6 +119,15 @@ public class SplineLandscapeSegment : MonoBehaviour
 		{
 			splineCollider.Destroy();
 		}
+		
+		// The ground and item meshes were made for this segment alone.
+		foreach (MeshFilter filter in GetComponentsInChildren<MeshFilter>())
+		{
+			if (filter.gameObject == gameObject || filter.transform.parent == transform)
+			{
+				Destroy(filter.sharedMesh);
+			}
+		}
 	}
 	
 }

@@ -37,8 +37,9 @@ namespace GarviRio
 			var currentPos = Vector3.zero;
 			string valStr = value.ToString();
 			
-			// Pads with zeros so every digit sprite has a character; showLeadingZeros is never
-			// read, so zeros always show.
+			// Pads with zeros so every digit sprite has a character; without showLeadingZeros the
+			// sprites of the padding are hidden.
+			int shownDigits = valStr.Length;
 			while(valStr.Length < numDigits)
 				valStr = "0" + valStr;
 
@@ -48,7 +49,10 @@ namespace GarviRio
 				s.scale = scale;
 				// Sprite i shows the i-th digit from the right, e.g. value 42 with 5 digits gives
 				// "00042" and sprite 0 shows '2'.
-				s.Create(spriteName + valStr[valStr.Length - 1 - i]);
+				if(!showLeadingZeros && i >= shownDigits)
+					s.Hide();
+				else
+					s.Create(spriteName + valStr[valStr.Length - 1 - i]);
 				s.transform.localPosition = currentPos;
 				// Each digit steps left by its width, less a small overlap of 1/scale.
 				currentPos.x -= s.size.x;

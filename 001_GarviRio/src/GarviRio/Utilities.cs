@@ -53,9 +53,9 @@ public class Utilities
             Gizmos.DrawLine(position + current, position + next);
 
             if (n == debugID0)
-                Gizmos.DrawWireSphere(current, 0.5f);
+                Gizmos.DrawWireSphere(position + current, 0.5f);
             if (n == debugID1)
-                Gizmos.DrawWireSphere(current, 0.5f);
+                Gizmos.DrawWireSphere(position + current, 0.5f);
         }
     }
 };

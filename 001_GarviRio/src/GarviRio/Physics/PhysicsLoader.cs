@@ -49,7 +49,6 @@ namespace GarviRio.Physics {
             if (loadedSheets.Contains(name)) {
                 return true;
             }
-            loadedSheets.Add(name);
             string folder = "Physics/";
             Debug.Log("Loading physics resource at \"" + folder + name + "\"");
             try {
@@ -66,6 +65,8 @@ namespace GarviRio.Physics {
                 }
                 _bodies.AddRange(definitionSheet.bodies);
                 reader.Close();
+                // Only a sheet that loaded counts, so a failed one is tried again.
+                loadedSheets.Add(name);
             } catch (System.Exception e) {
                 Debug.Log(e);
                 return false;

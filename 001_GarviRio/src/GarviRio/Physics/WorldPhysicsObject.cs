@@ -29,6 +29,10 @@ namespace GarviRio.Physics {
 			body.Friction = friction;
 
 			// FIXTURES
+			if (intelDef == null) {
+				Debug.LogError("Bad physics shape");
+				return;
+			}
 			PhysicsLoader.PhysicsFixtureDef fixture = intelDef.fixtures[0];
 			PhysicsLoader.PhysicsPolygonDef polygon = fixture.polygons[0];
 			if (polygon == null || fixture == null) {
