@@ -45,13 +45,13 @@ namespace GarviRio
             if( testTheta < 0.0f ) testTheta += Mathf.PI * 2.0f;
             if( testTheta >= Mathf.PI * 2.0f ) testTheta -= Mathf.PI * 2.0f;
 
-            int interpIndex0 = segmentRadii.Length;
+            int segmentCount = segmentRadii.Length;
             // With 32 segments, θ = 0.3 falls in segment 3 (0.3 / 0.196), blending toward segment
             // 4.
-            int interpIndex = Mathf.FloorToInt( testTheta / ( ( 2.0f * Mathf.PI ) / interpIndex0 ) );
+            int interpIndex = Mathf.FloorToInt( testTheta / ( ( 2.0f * Mathf.PI ) / segmentCount ) );
             int interpIndex1 = interpIndex + 1;
             // The last segment blends back into segment 0 to close the loop.
-            if( interpIndex1 > interpIndex0 - 1 ) interpIndex1 = 0;
+            if( interpIndex1 > segmentCount - 1 ) interpIndex1 = 0;
 
             debugID0 = interpIndex;
             debugID1 = interpIndex1;
@@ -59,7 +59,7 @@ namespace GarviRio
             float r0 = segmentRadii[interpIndex] * scale;
             float r1 = segmentRadii[interpIndex1] * scale;
 
-            float angStep = ( ( Mathf.PI * 2.0f ) / interpIndex0 );
+            float angStep = ( ( Mathf.PI * 2.0f ) / segmentCount );
             float ang0 = angStep * interpIndex;
             float ang1 = ang0 + angStep;
             float angDelta = ang1 - ang0;
