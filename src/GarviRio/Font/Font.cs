@@ -35,10 +35,10 @@ namespace GarviRio.Font {
 		
 		public GarviRio.Sprite.Sprite GetCharacterSprite(char character)
 		{
-			Character font;
-			if(characters.TryGetValue(character, out font))
+			Character fontCharacter;
+			if(characters.TryGetValue(character, out fontCharacter))
 			{
-				return font.sprite;
+				return fontCharacter.sprite;
 			}
 			// A missing character returns null instead of throwing, so callers must check.
 			return null;
@@ -46,10 +46,10 @@ namespace GarviRio.Font {
 		
 		public Character GetCharacter(char character)
 		{
-			Character font;
-			if(characters.TryGetValue(character, out font))
+			Character fontCharacter;
+			if(characters.TryGetValue(character, out fontCharacter))
 			{
-				return font;
+				return fontCharacter;
 			}
 			
 			return null;
