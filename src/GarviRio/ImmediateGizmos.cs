@@ -117,15 +117,15 @@ namespace GarviRio
 			List<GizmoShape> removeShapes = new List<GizmoShape>();
 			
 			// draw gizmos, adjusting the display time, and building a list of gizmos to remove
-            foreach (GizmoShape i in GizmoList)
+            foreach (GizmoShape gizmo in GizmoList)
 			{
-                i.Draw();
+                gizmo.Draw();
                 // Time only advances while gizmos are being drawn, so hidden gizmos keep their
                 // time.
-                i.displayTimeRemaining -= Time.deltaTime;
+                gizmo.displayTimeRemaining -= Time.deltaTime;
 
-                if (i.displayTimeRemaining <= 0)
-                    removeShapes.Add(i);
+                if (gizmo.displayTimeRemaining <= 0)
+                    removeShapes.Add(gizmo);
 			}
 
             // remove any expired gizmos
