@@ -188,7 +188,6 @@ namespace GarviRio
 
 		public static bool AnyTouchesWithin(Rect touchRect, float minDeltaTime)
 		{
-			var count = touchCount;
 			for(int x = 0; x < touchCount; x++)
 			{
 				var tch = GetTouch(x);
