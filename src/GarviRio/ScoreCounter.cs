@@ -56,7 +56,7 @@ namespace GarviRio
 				s.transform.localPosition = currentPos;
 				// Each digit steps left by its width, less a small overlap of 1/scale.
 				currentPos.x -= s.size.x;
-				currentPos.x += 1.0f / (float)scale;
+				currentPos.x += 1.0f / scale;
 			}
 		}
 
