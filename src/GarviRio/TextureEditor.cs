@@ -318,7 +318,7 @@ namespace GarviRio {
                         // 0.8 at distance 1.6 gives t = 0.5, so the weight is 0.75.
                         if ( dist >= blendRegion )
                         {
-                            float ex = (float)( dist - blendRegion );
+                            float ex = dist - blendRegion;
                             float x2 = ex / blendThickness;
                             aaAmount = 1.0f - ( x2 * x2 );
                         }
