@@ -227,10 +227,10 @@ namespace GarviRio {
                 DrawPixelToTexture(xpxl2, ypxl2, RFPart(xend) * yGap, color, texture);
                 DrawPixelToTexture(xpxl2, ypxl2 + 1, FPart(xend) * yGap, color, texture);
 
-                for (int points = ypxl1 + 1; points < ypxl2; points++)
+                for (int y = ypxl1 + 1; y < ypxl2; y++)
                 {
-                    DrawPixelToTexture(IPart(interx), points, RFPart(interx), color, texture);
-                    DrawPixelToTexture(IPart(interx) + 1, points, FPart(interx), color, texture);
+                    DrawPixelToTexture(IPart(interx), y, RFPart(interx), color, texture);
+                    DrawPixelToTexture(IPart(interx) + 1, y, FPart(interx), color, texture);
                     interx = interx + s;
                 }
             }
