@@ -13,27 +13,27 @@ namespace GarviRio.Physics {
 	    public Category collisionCategories = Category.Cat1;
         public Category collideswith = Category.All;
 		
-		bool init0;
+		bool initialised;
 		
-		void Awake () { init0 = false; }
+		void Awake () { initialised = false; }
 		
 		void Update () {
-			if (init0) return;
-            init0 = true;
+			if (initialised) return;
+            initialised = true;
 			if (string.IsNullOrEmpty(sheetName) || string.IsNullOrEmpty(shapeName)) return;
 			
 			PhysicsLoader.LoadFromResource(sheetName);
-			PhysicsLoader.PhysicsBodyDef intelDef = PhysicsLoader.GetPhysicsBodyDef(shapeName);
+			PhysicsLoader.PhysicsBodyDef bodyDef = PhysicsLoader.GetPhysicsBodyDef(shapeName);
 			FarseerPhysics.Dynamics.FSBody body = GetComponent<FSBodyComponent>().PhysicsBody;
 			body.FixedRotation = false;
 			body.Friction = friction;
 
 			// FIXTURES
-			if (intelDef == null) {
+			if (bodyDef == null) {
 				Debug.LogError("Bad physics shape");
 				return;
 			}
-			PhysicsLoader.PhysicsFixtureDef fixture = intelDef.fixtures[0];
+			PhysicsLoader.PhysicsFixtureDef fixture = bodyDef.fixtures[0];
 			PhysicsLoader.PhysicsPolygonDef polygon = fixture.polygons[0];
 			if (polygon == null || fixture == null) {
 				Debug.LogError("Bad physics shape");
