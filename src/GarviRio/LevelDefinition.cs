@@ -58,9 +58,9 @@ namespace GarviRio
 
 				Debug.Log("Loading Level from resource " + resourceName);
 				
-				var jsonString = Resources.Load(resName) as TextAsset;
+				var jsonAsset = Resources.Load(resName) as TextAsset;
 				// A missing resource gives null, so .text throws and lands in the catch.
-				LevelDefinition<T> levelDefinition = Serializer.Deserialize<LevelDefinition<T>>(jsonString.text);
+				LevelDefinition<T> levelDefinition = Serializer.Deserialize<LevelDefinition<T>>(jsonAsset.text);
 				return levelDefinition;
 			}
 			catch(Exception e)
@@ -77,8 +77,8 @@ namespace GarviRio
 				// Writes into the project assets; saved levels then load through LoadFromFile.
 				string path = Application.dataPath + "/Resources/Levels/" + fileName;
 				Debug.Log("Saving Level to file using JSON " + path);
-				var bytes = Serializer.Serialize<LevelDefinition<T>>(levelDefinition);
-				FileIO.WriteAllText(path, bytes);
+				var jsonString = Serializer.Serialize<LevelDefinition<T>>(levelDefinition);
+				FileIO.WriteAllText(path, jsonString);
 				return true;
 			}
 			catch(Exception e)
