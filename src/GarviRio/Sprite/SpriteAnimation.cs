@@ -12,9 +12,9 @@ public class SpriteAnimation : MonoBehaviour {
 	/// Only a WorldSprite on the same object is driven. Without one, nothing plays.
 	/// </summary>
 	protected void Start() {
-		WorldSprite mesh = GetComponent<WorldSprite>();
-		if (mesh!=null) {
-			mesh.PlayAnimation(animationName, speed, looping);
+		WorldSprite worldSprite = GetComponent<WorldSprite>();
+		if (worldSprite!=null) {
+			worldSprite.PlayAnimation(animationName, speed, looping);
 		}
 	}
 
