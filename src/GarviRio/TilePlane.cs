@@ -74,9 +74,7 @@ namespace GarviRio {
 			if ( tileX >= widthInUnits ) tileX = -1;
 			if ( tileY >= heightInUnits ) tileY = -1;
 
-            Vector3 position2 = transform.TransformPoint( new Vector3( tileX * unitSize + ( unitSize / 2.0f ), 0.0f, -tileY * unitSize - ( unitSize / 2.0f ) ) );
-
-            return position2;
+            return transform.TransformPoint( new Vector3( tileX * unitSize + ( unitSize / 2.0f ), 0.0f, -tileY * unitSize - ( unitSize / 2.0f ) ) );
         }
 
         public GameObject GetTile(int tileX, int tileY)
@@ -112,7 +110,7 @@ namespace GarviRio {
 
         private void DrawGridMeshes()
         {
-            float halfSize = (float)unitSize * 0.5f;     
+            float halfSize = unitSize * 0.5f;     
 
             // The quad spans width along forward and height along right, centred on the plane's
             // position.
@@ -162,14 +160,14 @@ namespace GarviRio {
         {
             // Children are first copied to a list, because destroying them while iterating the
             // transform would change the collection.
-            System.Collections.Generic.List<GameObject> temp = new System.Collections.Generic.List<GameObject>();
+            System.Collections.Generic.List<GameObject> children = new System.Collections.Generic.List<GameObject>();
 
             foreach ( Transform child in transform)
             {
-                temp.Add(child.gameObject);            
+                children.Add(child.gameObject);            
             }
 
-            foreach ( GameObject obj in temp)
+            foreach ( GameObject obj in children)
             {
                 DestroyImmediate(obj);
             }
