@@ -18,10 +18,10 @@ namespace GarviRio {
             {
                 // Camera.current is set only while a camera is rendering, so the ray comes from the
                 // main camera.
-                Camera renderer = Camera.main;
-                if (renderer != null)
+                Camera mainCamera = Camera.main;
+                if (mainCamera != null)
                 {
-                    Ray cameraRay = renderer.ScreenPointToRay(Input.mousePosition);
+                    Ray cameraRay = mainCamera.ScreenPointToRay(Input.mousePosition);
 
                     ProcessSceneRay(cameraRay, Input.GetMouseButton(0) , Input.GetMouseButton(1) );
                 }
