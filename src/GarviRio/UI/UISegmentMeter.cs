@@ -64,7 +64,7 @@ public class UISegmentMeter : UIElement
         for (int i = 0; i < numSegments; ++i)
         {
             GameObject spriteObject = new GameObject("Segment" + i.ToString(), new System.Type[] {typeof(WorldSprite)});
-            WorldSprite sprite = spriteObject.GetComponent<WorldSprite>() as WorldSprite;
+            WorldSprite sprite = spriteObject.GetComponent<WorldSprite>();
             spriteObject.transform.parent = this.transform;
             spriteObject.layer = this.gameObject.layer;
             sprites.Add(sprite);
