@@ -119,7 +119,7 @@ public class UITimeDisplay : UIElement
 
             // Create Sprite
             GameObject spriteObject = new GameObject(character.ToString(), new System.Type[] {typeof(WorldSprite)});
-            WorldSprite sprite = spriteObject.GetComponent<WorldSprite>() as WorldSprite;
+            WorldSprite sprite = spriteObject.GetComponent<WorldSprite>();
             spriteObject.transform.parent = this.transform;
             spriteObject.transform.localRotation = Quaternion.identity;
             spriteObject.layer = this.gameObject.layer;
@@ -153,10 +153,10 @@ public class UITimeDisplay : UIElement
     private void UpdateChildSpritesForTime(float time)
     {
         // Build "New" Text
-        string displayedTime = GetFormattedTime(time);
+        string newText = GetFormattedTime(time);
 
         // Already correct?
-        if (displayedText == displayedTime ||
+        if (displayedText == newText ||
             textSprites == null)
         {
             return;
@@ -164,10 +164,10 @@ public class UITimeDisplay : UIElement
 
         // Iterate Characters
         int spriteIndex = 0;
-        for (int i = 0; i < displayedTime.Length; ++i)
+        for (int i = 0; i < newText.Length; ++i)
         {
             // Fetch
-            char character = displayedTime[i];
+            char character = newText[i];
             // spriteIndex advances only when a sprite exists at that place; unchanged characters
             // count as one.
             if (character == displayedText[i])
@@ -195,7 +195,7 @@ public class UITimeDisplay : UIElement
         }
 
         // Done
-        displayedText = displayedTime;
+        displayedText = newText;
     }
 
     /// <summary>
@@ -207,8 +207,7 @@ public class UITimeDisplay : UIElement
         int minutes = Mathf.FloorToInt(time / 60.0f);
 
         float seconds = time - (float)(minutes * 60);
-        string smartTextValue = string.Format("{0:00}:{1:00.00}", minutes, seconds);
-        return smartTextValue;
+        return string.Format("{0:00}:{1:00.00}", minutes, seconds);
     }
 };
 };
