@@ -100,7 +100,7 @@ namespace GarviRio.UI
 
 			int letterSpacing = -2;
 
-			float depthStep = 0.033f;
+			float scale = 0.033f;
 
             Font.Font.Character fontChar0 = font.GetCharacter('0');
 
@@ -111,12 +111,12 @@ namespace GarviRio.UI
 				if (currentChar == ' ')
                 {
 					// Spaces advance by the width of '0', so the digits and gaps stay monospaced.
-					caretPos.x += (fontChar0.xAdvance + letterSpacing) * depthStep;
+					caretPos.x += (fontChar0.xAdvance + letterSpacing) * scale;
 
 					if (wordWrapWidth > 0.0f && caretPos.x > wordWrapWidth)
 					{
 						caretPos.x = 0.0f;
-						caretPos.y -= font.lineHeight * 1.6f * depthStep;
+						caretPos.y -= font.lineHeight * 1.6f * scale;
 					}
 					continue;
 				}
@@ -141,20 +141,20 @@ namespace GarviRio.UI
 				{
 					// The world units per font pixel are taken from the first created quad and
 					// used for the rest of the layout.
-					depthStep = worldSprite.size.x / chr.width;
+					scale = worldSprite.size.x / chr.width;
 				}			
 
 				Vector3 pos = caretPos;
 
-				pos.x += (chr.xAdvance * depthStep) / 2.0f;
+				pos.x += (chr.xAdvance * scale) / 2.0f;
 			    pos.y -= worldSprite.size.y / 2.0f;
-                pos.y += (font.lineHeight * depthStep);
-                pos.y -= ( chr.yOffset * depthStep );
+                pos.y += (font.lineHeight * scale);
+                pos.y -= ( chr.yOffset * scale );
 
 				//default position,
 				sprite.transform.localPosition = pos;							
 
-				caretPos.x += (chr.xAdvance + letterSpacing) * depthStep;
+				caretPos.x += (chr.xAdvance + letterSpacing) * scale;
 
 				textSprites.Add(worldSprite);
 			}
