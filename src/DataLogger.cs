@@ -186,18 +186,15 @@ public class DataLogger : MonoBehaviour {
 
 		foreach(float frameRateValue in frameRate)
 		{
-			float frameRateFloat = (float)frameRateValue;
-
-			frameRateSum += frameRateFloat;
-			dataToStore += string.Format(" {0},", Mathf.RoundToInt(frameRateFloat));
+			frameRateSum += frameRateValue;
+			dataToStore += string.Format(" {0},", Mathf.RoundToInt(frameRateValue));
 		}
 		
 		dataToStore += "\nSmoothedFrameRate,";
 
 		foreach(float smoothedFrameRateValue in smoothedFrameRate)
 		{
-			float smoothedFrameRateFloat = (float)smoothedFrameRateValue;
-			dataToStore += string.Format(" {0},", Mathf.RoundToInt(smoothedFrameRateFloat));
+			dataToStore += string.Format(" {0},", Mathf.RoundToInt(smoothedFrameRateValue));
 		}
 		
 		//Calculate Variance
