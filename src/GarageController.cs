@@ -239,8 +239,7 @@ public class GarageController : UIController
         {
             // Each meter reports the upgraded value against the part's maximum, both scaled by
             // 100. For example, 0.75 against 1.2 becomes 75 against 120.
-            VehicleParts.VehicleDefintion defineition = spawner.VehicleDefinition;
-            VehicleParts.VehicleSetup vehicleDef = defineition.setupInfo;
+            VehicleParts.VehicleSetup vehicleDef = spawner.VehicleDefinition.setupInfo;
             float upgradedHandling = VehicleParts.CalculateUpgradedParam(vehicleDef, vehicleDef.handling, vehicleDef.maxHandling);
             float maxHandling = vehicleDef.maxHandling;
             carHandlingMeter.SetValue(Mathf.RoundToInt(upgradedHandling * 100.0f), Mathf.RoundToInt(maxHandling * 100.0f), 100);
