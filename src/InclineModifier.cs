@@ -19,7 +19,7 @@ public class InclineModifier : LevelModifier
 	{
 		ApplyPinToEnd(landscape);
 
-		IEnumerable<SplineLandscape.Node> nodeRange = landscape.nodes.Where( n => n.pos.x >= (float)regionMin && n.pos.x <= (float)regionMax);
+		IEnumerable<SplineLandscape.Node> nodeRange = landscape.nodes.Where( n => n.pos.x >= regionMin && n.pos.x <= regionMax);
 		float leftx = nodeRange.First().pos.x;
 		
 		foreach (SplineLandscape.Node n in nodeRange)

@@ -26,7 +26,7 @@ public class ItemManualPlacementModifier : LevelModifier
 	{
 		ApplyPinToEnd(landscape);
 		
-		foreach (ItemManualPlacementSettings placement in itemPlacementSettings.Where(p => p.x >= (float)regionMin && p.x <= (float)regionMax))
+		foreach (ItemManualPlacementSettings placement in itemPlacementSettings.Where(p => p.x >= regionMin && p.x <= regionMax))
 		{
 			LandscapeItem itemTemplate = landscape.Environment.items.Where(i => i.typeName == placement.itemName).FirstOrDefault();
 			if (itemTemplate == null)

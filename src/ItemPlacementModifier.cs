@@ -39,7 +39,7 @@ public class ItemPlacementModifier : LevelModifier
 		SeedRandomGenerator();
 		ApplyPinToEnd(landscape);
 
-		IEnumerable<SplineLandscape.Node> nodeRange = landscape.nodes.Where( n => n.pos.x >= (float)regionMin && n.pos.x <= (float)regionMax);
+		IEnumerable<SplineLandscape.Node> nodeRange = landscape.nodes.Where( n => n.pos.x >= regionMin && n.pos.x <= regionMax);
 		float minx = nodeRange.First().pos.x;
 		float maxx = nodeRange.Last().pos.x;
 

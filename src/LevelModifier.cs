@@ -94,8 +94,8 @@ public class LevelModifier
 			// Shifts every node after the region by the gap between the last node inside and the
 			// first node outside, so the track stays joined. Example: inside ends at y 12, next
 			// node is at y 4, so all tail nodes rise by 8.
-			IEnumerable<SplineLandscape.Node> headNodes = landscape.nodes.Where(n => n.pos.x >= (float)regionMin && n.pos.x <= (float)regionMax);
-			IEnumerable<SplineLandscape.Node> tailNodes = landscape.nodes.Where(n => n.pos.x > (float)regionMax);
+			IEnumerable<SplineLandscape.Node> headNodes = landscape.nodes.Where(n => n.pos.x >= regionMin && n.pos.x <= regionMax);
+			IEnumerable<SplineLandscape.Node> tailNodes = landscape.nodes.Where(n => n.pos.x > regionMax);
 			// Needs at least one node inside the region too, or Last() throws.
 			if (tailNodes.Count() > 0)
 			{

@@ -152,7 +152,7 @@ public class PerlinNoiseModifier : LevelModifier
 			return;
 		}
 
-		IEnumerable<SplineLandscape.Node> nodeRange = landscape.nodes.Where( n => n.pos.x >= (float)regionMin && n.pos.x <= (float)regionMax);
+		IEnumerable<SplineLandscape.Node> nodeRange = landscape.nodes.Where( n => n.pos.x >= regionMin && n.pos.x <= regionMax);
 		// Samples are taken relative to the first node actually in the region.
 		float leftx = nodeRange.First().pos.x;
 		

@@ -29,7 +29,7 @@ public class PickupPlacementModifier : LevelModifier
 		SeedRandomGenerator();
 		ApplyPinToEnd(landscape);
 		
-		IEnumerable<SplineLandscape.Node> nodeRange = landscape.nodes.Where( n => n.pos.x >= (float)regionMin && n.pos.x <= (float)regionMax);
+		IEnumerable<SplineLandscape.Node> nodeRange = landscape.nodes.Where( n => n.pos.x >= regionMin && n.pos.x <= regionMax);
 		// Throws if no node lies in the region.
 		float minx = nodeRange.First().pos.x;
 		float maxx = nodeRange.Last().pos.x;
