@@ -59,8 +59,8 @@ public static class MeshGizmos {
 		System.Collections.Generic.List<UnityEngine.Vector2> uvs = new System.Collections.Generic.List<UnityEngine.Vector2>();
 		System.Collections.Generic.List<int> triangles = new System.Collections.Generic.List<int>();
 		for (float i = 0f; i <= 360f; i += 360f / segments) {
-			float deg2rad = (UnityEngine.Mathf.PI / 180f) * i;
-			UnityEngine.Vector3 perp = new UnityEngine.Vector3(UnityEngine.Mathf.Sin(deg2rad), 0f, UnityEngine.Mathf.Cos(deg2rad));
+			float radians = UnityEngine.Mathf.Deg2Rad * i;
+			UnityEngine.Vector3 perp = new UnityEngine.Vector3(UnityEngine.Mathf.Sin(radians), 0f, UnityEngine.Mathf.Cos(radians));
 			textureScaling = textureScalingStep * i;
 			UnityEngine.Vector3 vertex;
 			vertex = perp * (radius + halfThickness);
