@@ -158,8 +158,8 @@ public class PerlinNoiseModifier : LevelModifier
 		
 		foreach (SplineLandscape.Node node in nodeRange)
 		{
-			float spec = spline.GetTimeForX(node.pos.x - leftx);
-			Vector2 interpolated = spline.GetPosition(spec);
+			float time = spline.GetTimeForX(node.pos.x - leftx);
+			Vector2 interpolated = spline.GetPosition(time);
 			node.pos.y += interpolated.y;
 		}
 
