@@ -22,8 +22,8 @@ public class PhysicsShapeLoader : MonoBehaviour {
 		
 		if (physicsDef.fixtures.Count > 0) {
 			PhysicsLoader.PhysicsFixtureDef fixt = physicsDef.fixtures[0];
-			PhysicsLoader.PhysicsPolygonDef pts = fixt.polygons[0];
-			List<Vector2> list = new List<Vector2>(pts.points);
+			PhysicsLoader.PhysicsPolygonDef polygon = fixt.polygons[0];
+			List<Vector2> list = new List<Vector2>(polygon.points);
 			list.Add(list[0]);
 			shape.PolygonCoordinates = list.ToArray();
 			for (int i = 0; i < shape.PolygonCoordinates.Length; i++) {
