@@ -307,7 +307,7 @@ public class LevelMenuController : UIController
 
     protected override void OnShow()
     {
-		UISystem.Instance.ModalListner = (UIController)this;
+		UISystem.Instance.ModalListner = this;
 		
 		SetupLevelButtons();
 		

@@ -144,7 +144,7 @@ public class MainMenuController : UIController
 	
     protected override void OnShow()
     {
-		UISystem.Instance.ModalListner = (UIController)this;
+		UISystem.Instance.ModalListner = this;
 		HideConfirmDialog();
 		HideInsufficientFundsDialog();
 		

@@ -12,7 +12,7 @@ public class PauseMenuController : UIController
 	
     protected override void OnShow()
     {
-		UISystem.Instance.ModalListner = (UIController)this;
+		UISystem.Instance.ModalListner = this;
 		soundToggle.toggleState = GameDatabase.Instance.GetValue<bool>("SoundEnabled");
 		musicToggle.toggleState = GameDatabase.Instance.GetValue<bool>("MusicEnabled");
         base.OnShow();
