@@ -360,7 +360,7 @@ public class LevelMenuController : UIController
 		// The parent is created by name, because DestroyLevelButtons finds it again with
 		// FindChild("LevelButtons").
 		GameObject levelButtonsObject = new GameObject("LevelButtons", new Type[] { typeof(UIElement) } );
-		levelButtonsParent = levelButtonsObject.transform as Transform;
+		levelButtonsParent = levelButtonsObject.transform;
 		levelButtonsParent.parent = transform;
 		
 		UIElement levelButtonsElement = levelButtonsParent.GetComponent<UIElement>();

@@ -89,7 +89,7 @@ public class MainMenuController : UIController
 			}
 			else if (onPressedMessage == "SetNextLevel")
 			{
-				GameDatabase.Instance.SetValue("NextLevelName", ((UIButton)sender).gameDatabaseValue);
+				GameDatabase.Instance.SetValue("NextLevelName", sb.gameDatabaseValue);
 			}
 			else if (onPressedMessage == "TestFacebook")
 			{
