@@ -32,7 +32,7 @@ public class RaceLogicModifier : LevelModifier
 
 		// Sets the level's checkpoint time even if a marker template is missing below.
 		landscape.creationSettings.timeBetweenCheckpoints = timeBetweenCheckpoints;
-		IEnumerable<SplineLandscape.Node> nodeRange = landscape.nodes.Where(n => n.pos.x >= (float)regionMin && n.pos.x <= (float)regionMax);
+		IEnumerable<SplineLandscape.Node> nodeRange = landscape.nodes.Where(n => n.pos.x >= regionMin && n.pos.x <= regionMax);
 		float tailX = nodeRange.Last().pos.x;
 		float finishLineX;
 		float stepBackDist = 50f;
