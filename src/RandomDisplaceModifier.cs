@@ -28,7 +28,7 @@ public class RandomDisplaceModifier : LevelModifier
 		// Seeding follows the pin step; neither changes the other.
 		SeedRandomGenerator();
 
-		IEnumerable<SplineLandscape.Node> nodeRange = landscape.nodes.Where( n => n.pos.x >= (float)regionMin && n.pos.x <= (float)regionMax);
+		IEnumerable<SplineLandscape.Node> nodeRange = landscape.nodes.Where( n => n.pos.x >= regionMin && n.pos.x <= regionMax);
 		float leftx = nodeRange.First().pos.x;
 		foreach (SplineLandscape.Node n in nodeRange)
 		{
