@@ -40,7 +40,7 @@ public class SplineModifier : LevelModifier
 		SeedRandomGenerator();
 		ApplyPinToEnd(landscape);
 
-		IEnumerable<SplineLandscape.Node> nodeRange = landscape.nodes.Where( n => n.pos.x >= (float)regionMin && n.pos.x <= (float)regionMax);
+		IEnumerable<SplineLandscape.Node> nodeRange = landscape.nodes.Where( n => n.pos.x >= regionMin && n.pos.x <= regionMax);
 		float leftx = nodeRange.First().pos.x;
 		
 		foreach (SplineLandscape.Node node in nodeRange)
