@@ -86,11 +86,11 @@ public class RaceLogicModifier : LevelModifier
 		// Set y position of nodes before start and after finish to be same as geometry before/after finish
         // This will clean up random nodes displacement at the beginning and end of the track
 
-        IEnumerable<SplineLandscape.Node> nodesAfterFinish = landscape.nodes.Where(n => n.pos.x < (startLineX + (stepBackDist - 5f)));
+        IEnumerable<SplineLandscape.Node> nodesBeforeStart = landscape.nodes.Where(n => n.pos.x < (startLineX + (stepBackDist - 5f)));
 		// Nodes up to 45 units past the start take the height of the last of them and get flat
 		// tangents.
-		float settingY = nodesAfterFinish.Last().pos.y;
-		foreach (SplineLandscape.Node n in nodesAfterFinish)
+		float settingY = nodesBeforeStart.Last().pos.y;
+		foreach (SplineLandscape.Node n in nodesBeforeStart)
 		{
 			n.pos.y = settingY;
 			n.inTangent = new Vector2(-4, 0);
@@ -98,11 +98,11 @@ public class RaceLogicModifier : LevelModifier
 		}
 		
 		// After finish
-		IEnumerable<SplineLandscape.Node> nodesBeforeStart = landscape.nodes.Where(n => n.pos.x > (finishLineX - (stepBackDist - 5f)));
+		IEnumerable<SplineLandscape.Node> nodesAfterFinish = landscape.nodes.Where(n => n.pos.x > (finishLineX - (stepBackDist - 5f)));
 		// Nodes from 45 units before the finish on take the first one's height, so the finish
 		// ground is level.
-		settingY = nodesBeforeStart.First().pos.y;
-		foreach (SplineLandscape.Node n in nodesBeforeStart)
+		settingY = nodesAfterFinish.First().pos.y;
+		foreach (SplineLandscape.Node n in nodesAfterFinish)
 		{
 			n.pos.y = settingY;
 			n.inTangent = new Vector2(-4, 0);
