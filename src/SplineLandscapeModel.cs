@@ -207,7 +207,7 @@ public class SplineLandscapeModel
 					
 					// The stored rotation is an angle in degrees about z.
 					if (placed.rotation != 0)
-						itemInstance.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, (float)placed.rotation));
+						itemInstance.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, placed.rotation));
 				}
 			}
 			// Item is a sprite-on-a-mesh
