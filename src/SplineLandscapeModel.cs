@@ -108,8 +108,8 @@ public class SplineLandscapeModel
 			Vector2 posOnSpline = landscape.GetPosition(t);
 			// Tangent direction from the previous sample; perpend is rotated 90 degrees
 			// counter-clockwise from it, so the strip follows slopes.
-			Vector2 normal = (posOnSpline - previous).normalized;
-			Vector2 perpend = new Vector2(-normal.y, normal.x);
+			Vector2 direction = (posOnSpline - previous).normalized;
+			Vector2 perpend = new Vector2(-direction.y, direction.x);
 			
 			// The strip spans from 0.3 units above the curve to 0.5 below it along the
 			// perpendicular (0.8 units wide) and sits 0.1 toward the camera.
