@@ -137,12 +137,12 @@ public class TierMenu : UIController {
 		// The template stays hidden; only the clone is shown.
 		tierItemTemplate.GetComponent<UIElement>().RequestHide();
 
-		GameObject gameObject = GameObject.Instantiate(tierItemTemplate.gameObject, Vector3.zero, Quaternion.identity) as GameObject;
-		UIButton button = gameObject.GetComponent<UIButton>();
-		gameObject.transform.parent = transform;
-		gameObject.name = "TierSelectorButton";
+		GameObject tierButtonObject = GameObject.Instantiate(tierItemTemplate.gameObject, Vector3.zero, Quaternion.identity) as GameObject;
+		UIButton button = tierButtonObject.GetComponent<UIButton>();
+		tierButtonObject.transform.parent = transform;
+		tierButtonObject.name = "TierSelectorButton";
 		
-		gameObject.transform.localPosition = new Vector3(0, -1f, -0.1f);
+		tierButtonObject.transform.localPosition = new Vector3(0, -1f, -0.1f);
 		
 		// Tiers past the icon list keep the template's frame.
 		if (selectedTier < tierIconNames.Length) {
